@@ -1,0 +1,4 @@
+namespace BRIDETOR.InetLib.Html
+{
+	public enum HtmlTokenType { httTag, httText, httCData }
+}

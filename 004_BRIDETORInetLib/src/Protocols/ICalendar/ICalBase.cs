@@ -1,0 +1,7 @@
+namespace BRIDETOR.InetLib.Protocols.ICalendar
+{
+	internal interface ICalBase
+	{
+		string GetContent();
+	}
+}

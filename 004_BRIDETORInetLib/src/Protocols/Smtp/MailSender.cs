@@ -1,0 +1,232 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Net.Mail;
+using System.Net.Mime;
+using System.IO;
+
+namespace BRIDETOR.InetLib.Protocols.Smtp
+{
+  public class MailSender
+  {
+    private SmtpConnectionParams connParams;
+    // encoding
+    private Encoding subjectEncoding;
+    private Encoding bodyEncoding;
+    // from
+    private string sender;
+    private string replyTo;
+    // recipients
+    private List<String> recipientTo;
+    private List<String> recipientCc;
+    private List<String> recipientBcc;
+    // message common properties
+    private string subject;
+    private MailPriority priority;
+    // message body
+    private string body;
+    private HtmlBodyProvider htmlBody;
+    private List<AlternateView> alternateViews;
+    // attachements
+    private List<System.Net.Mail.Attachment> attachments;
+
+    #region constructor & destructor
+    public MailSender()
+    {
+      this.connParams = new SmtpConnectionParams();
+      this.NewMessage();
+    }
+    #endregion
+    #region public properties
+    public SmtpConnectionParams ConnectionParams
+    {
+      get { return connParams; }
+    }
+
+    public string Sender
+    {
+      get { return sender; }
+      set { sender = value; }
+    }
+
+    public string ReplyTo
+    {
+      get { return replyTo; }
+      set { replyTo = value; }
+    }
+
+    public String Subject
+    {
+      get { return subject; }
+      set { subject = value; }
+    }
+
+    public MailPriority Priority
+    {
+      get { return priority; }
+      set { priority = value; }
+    }
+
+    public string Body
+    {
+      get { return body; }
+      set { body = value; }
+    }
+
+    public HtmlBodyProvider HtmlBody
+    {
+      get { return htmlBody; }
+    }
+    #endregion
+    #region public methods
+    public void NewMessage()
+    {
+      subjectEncoding = Encoding.UTF8;
+      // Bodies default to ISO-8859-2 while subjects use UTF-8. Alternate views added later pick up
+      // the body encoding at the moment AddAlternateView is called.
+      bodyEncoding = Encoding.GetEncoding("iso-8859-2");
+
+      sender   = String.Empty;
+      replyTo  = String.Empty;
+
+      // The recipient lists are replaced rather than cleared, so lists from a previous message are
+      // not shared with the new one.
+      this.ClearRecipients();
+
+      subject  = String.Empty;
+      priority = MailPriority.Normal;
+
+      body     = String.Empty;
+      htmlBody = new HtmlBodyProvider();
+      alternateViews = new List<System.Net.Mail.AlternateView>();
+
+      attachments = new List<System.Net.Mail.Attachment>();
+    }
+    #region recipients
+    public void ClearRecipients()
+    {
+      recipientTo  = new List<string>();
+      recipientCc  = new List<string>();
+      recipientBcc = new List<string>();
+    }
+
+    public void AddRecipient(RecipientType recType, String address)
+    {
+      switch (recType)
+      {
+        case RecipientType.rtTo:
+          recipientTo.Add(address);
+          break;
+        case RecipientType.rtCc:
+          recipientCc.Add(address);
+          break;
+        case RecipientType.rtBcc:
+          recipientBcc.Add(address);
+          break;
+      }
+    }
+    #endregion
+    #region attachments
+    public void AddAttachment(string fileName, byte[] data)
+    {
+      // The stream is owned by the Attachment and stays open until the message is disposed; the
+      // data is not copied here.
+      MemoryStream mem = new MemoryStream(data);
+      ContentType ct = new ContentType(MimeSolver.FindDataContentType(fileName, data));
+      ct.Name = fileName;
+      System.Net.Mail.Attachment attForMail = new System.Net.Mail.Attachment(mem, ct);
+      attachments.Add(attForMail);
+    }
+    #endregion
+    #region alternate views
+    public void AddAlternateView(IAlternateViewProvider avGenerator)
+    {
+      AlternateView av = avGenerator.GetAlternateView(this.bodyEncoding);
+      alternateViews.Add(av);
+    }
+    #endregion
+    #region send mail
+    /// <summary>
+    /// Returns false only when no SmtpClient can be created. Invalid addresses throw a
+    /// FormatException from MailAddress, and send errors throw from SmtpClient.
+    /// </summary>
+    public bool SendMail()
+    { // exceptions are thrown
+      SmtpClient client = connParams.CreateSmtpClient();
+      if (client == null)
+        return false;
+
+      MailMessage message = CreateMessage();
+      client.Send(message);
+
+      return true;
+    }
+    #endregion
+    #endregion
+
+    #region private methods
+    private MailMessage CreateMessage()
+    {
+      MailMessage msg = new MailMessage();
+      msg.SubjectEncoding = subjectEncoding;
+      msg.BodyEncoding = bodyEncoding;
+      // // sender
+      msg.From = new MailAddress(sender);
+      if (!String.IsNullOrEmpty(replyTo))
+        msg.ReplyTo = new MailAddress(replyTo);
+      // // recipients
+      MailAddress maTo; foreach (string strTo in recipientTo)
+      {
+        maTo = new MailAddress(strTo);
+        msg.To.Add(maTo);
+      }
+      MailAddress maCc; foreach (string strCc in recipientCc)
+      {
+        maCc = new MailAddress(strCc);
+        msg.CC.Add(maCc);
+      }
+      MailAddress maBcc; foreach (string strBcc in recipientBcc)
+      {
+        maBcc = new MailAddress(strBcc);
+        msg.Bcc.Add(maBcc);
+      }
+      // // message's common properties
+      msg.Subject = subject;
+      msg.Priority = priority;
+      // // text + html body
+      msg.Body = body;
+      AlternateView av;
+      // The HTML view is added before any custom views, so it comes first in the multipart
+      // alternative.
+      if (!htmlBody.IsEmpty)
+      {
+        av = htmlBody.GetAlternateView(msg.BodyEncoding);
+        msg.AlternateViews.Add(av);
+      }
+      foreach (AlternateView altView in alternateViews)
+      {
+        msg.AlternateViews.Add(altView);
+      }
+      // // attachments
+      foreach (System.Net.Mail.Attachment msgAtt in attachments)
+      {
+        msg.Attachments.Add(msgAtt);
+      }
+
+      return msg;
+    }
+    #endregion
+
+  }
+
+  public class EMail
+  {
+    public static bool IsValidEMail(string eMail)
+    {
+      Regex emailRegex = new Regex(@"\w+([-+.]\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*");
+      return emailRegex.IsMatch(eMail);
+    }
+  }
+}
