@@ -1,3 +1,4 @@
+using System;
 using BRIDETOR.InetLib.Html;
 using System.Net.Mail;
 using System.Net.Mime;
@@ -76,6 +77,8 @@ namespace BRIDETOR.InetLib.Protocols.Smtp
 			ContentType headerType = new ContentType(MimeSolver.FindDataContentType(fileName, fileData));
 			headerType.Name = fileName;
 			LinkedResource linkedResource = new LinkedResource(stream, headerType);
+			// Set here because Mono, unlike .NET, gives no content id of its own.
+			linkedResource.ContentId = Guid.NewGuid().ToString();
 			linkedResources.Add(linkedResource);
 			// This content id is what WriteImageRes expects, giving a "cid:" image source.
 			return linkedResource.ContentId;
