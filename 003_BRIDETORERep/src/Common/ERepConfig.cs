@@ -16,6 +16,11 @@ namespace BRIDETOR.ERep.Common
       return GetBoolValue("ReportingDisabled", false);
     }
 
+    public static string GetReportUrl(string defaultUrl)
+    {
+      return GetValue("ReportUrl", defaultUrl);
+    }
+
     private static bool GetBoolValue(string name, bool defaultValue)
     {
       // "?" never matches a known value, so a missing setting falls to defaultValue.
@@ -42,8 +47,8 @@ namespace BRIDETOR.ERep.Common
     {
       try
       {
-        // Stripping the URI prefix turns the assembly CodeBase into a local file path.
-        string dllPath = Assembly.GetExecutingAssembly().CodeBase.Replace("file:///", String.Empty);
+        // The local path of the CodeBase URI is the assembly's file path.
+        string dllPath = new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath;
         string cfgPath = Path.Combine(Path.GetDirectoryName(dllPath), "ERep.config");
 
         if (!File.Exists(cfgPath))

@@ -40,8 +40,8 @@ namespace BRIDETOR.ERep.Debugger
 			if (String.IsNullOrEmpty(stackTrace))
 				return;
 
-			// call stack se sklada z podretezcu oddelenych CRLF, kazdy podretezec reprezentuje jeden frame
-			string[] rows = stackTrace.Split(new[] {"\r\n"}, StringSplitOptions.RemoveEmptyEntries);
+			// call stack se sklada z podretezcu oddelenych CRLF (Mono: LF), kazdy podretezec reprezentuje jeden frame
+			string[] rows = stackTrace.Split(new[] {"\r\n", "\n"}, StringSplitOptions.RemoveEmptyEntries);
 			foreach (string row in rows)
 			{
 				StackFrame f = new StackFrame();

@@ -100,8 +100,9 @@ namespace BRIDETOR.ERep.Debugger
 		#region Methods
 
 		/// <summary>
-		/// Parses a row such as "at NS.Cls.Method(int a) in C:\f.cs:line 42"; a row without '(' or
-		/// ')' makes Substring throw.
+		/// Parses a row such as "at NS.Cls.Method(int a) in C:\f.cs:line 42" or, from Mono,
+		/// "at NS.Cls.Method (int a) [0x00002] in /f.cs:42"; a row without '(' or ')' makes
+		/// Substring throw.
 		/// </summary>
 		public void InitFromStackTraceRow(string stackTraceRow)
 		{
@@ -115,7 +116,7 @@ namespace BRIDETOR.ERep.Debugger
 			//Split function signature and source location
 			stackTraceRow = stackTraceRow.TrimStart(' ').TrimEnd(' ');
 			// Everything before the first '(' is the dotted method name.
-			string fSig = stackTraceRow.Substring(0, stackTraceRow.IndexOf('('));
+			string fSig = stackTraceRow.Substring(0, stackTraceRow.IndexOf('(')).TrimEnd(' ');
 			stackTraceRow = stackTraceRow.Remove(0, stackTraceRow.IndexOf('(') + 1);
 
 			//Parse function signature
@@ -150,11 +151,21 @@ namespace BRIDETOR.ERep.Debugger
 			else
 				return;
 
-			stackTraceRow = stackTraceRow.TrimStart(' ');
-			// Assumes ":line" follows the path; the +6 skips ":line" plus its trailing space.
-			srcFile = stackTraceRow.Substring(0, stackTraceRow.IndexOf(":line"));
+			stackTraceRow = stackTraceRow.Trim(' ');
+			// Windows writes "C:\f.cs:line 42", where +6 skips ":line" plus its trailing space; Mono
+			// writes "/f.cs:42", or "<mvid>:0" when it has no debug information and so no file.
+			int lineIdx = stackTraceRow.IndexOf(":line");
+			int lineSkip = 6;
+			if (lineIdx < 0)
+			{
+				lineIdx = stackTraceRow.LastIndexOf(':');
+				lineSkip = 1;
+			}
+			if (lineIdx < 0 || stackTraceRow.StartsWith("<"))
+				return;
+			srcFile = stackTraceRow.Substring(0, lineIdx);
 			// On a parse failure TryParse sets srcLine to 0, not -1, so "srcline" is still saved.
-			int.TryParse(stackTraceRow.Substring(stackTraceRow.IndexOf(":line") + 6), out srcLine);
+			int.TryParse(stackTraceRow.Substring(lineIdx + lineSkip), out srcLine);
 		}
 
 		public void Save(XmlWriter writer)

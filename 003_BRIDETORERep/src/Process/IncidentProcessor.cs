@@ -29,8 +29,7 @@ namespace BRIDETOR.ERep.Process
 			incRecord = new Incident();
 			incRecord.EventInfo.IncType = IncidentType.itManagedException;
 
-			string module = assembly.CodeBase;
-			module = module.Replace("file:///", string.Empty).Replace('/', '\\');     // fix slash
+			string module = new Uri(assembly.CodeBase).LocalPath;
 			incRecord.EventInfo.SetModule(module);
 			incRecord.EventInfo.SaveError(exc);
 

@@ -31,12 +31,12 @@ namespace BRIDETOR.ERep.Process
       }
 
       HttpClient cli = new HttpClient();
-      cli.Url.FromString(sdReportUrl);
-      cli.Method = HttpClientMethod.cmPOST;
+      cli.Url.FromString(ERepConfig.GetReportUrl(sdReportUrl));
+      cli.Method = HttpClientMethod.hrmPost;
       cli.RequestData = GetIncidentData(inc);
 
       HttpClientResult httpRes = cli.Read();
-      if (httpRes != HttpClientResult.crOk)
+      if (httpRes != HttpClientResult.hcrOK)
       {
         return ReportResult.rrErrorPosting;
       }
