@@ -45,13 +45,13 @@ namespace BRIDETOR.BiometricCom
         private static void GlobalExceptionHandler(Exception exc)
         {
             ERep.ErrorIncident.ApplicationType appType =
-                ERep.ErrorIncident.ApplicationType.headOffice;
+                ERep.ErrorIncident.ApplicationType.atBiometricCom;
 
             AssemblyName appName = Assembly.GetExecutingAssembly().GetName();
             // TickCount is milliseconds, so dividing by 1000 gives whole seconds.
             long runningTime = ((System.Environment.TickCount - appStart) / 1000);
             ERep.ErrorIncident.DatabaseSystem databaseSystem =
-                ERep.ErrorIncident.DatabaseSystem.None;
+                ERep.ErrorIncident.DatabaseSystem.dsNoDbSystem;
 
             IncidentProcessor incidentProcessor = new IncidentProcessor();
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -8,25 +9,37 @@ using System.Windows.Forms;
 namespace BRIDETOR.Tests.Helpers
 {
     /// <summary>
-    /// Runs code that opens windows on an STA thread and meanwhile acts on every visible form through
+    /// Runs code that opens windows on the STA thread of the tests' windows and meanwhile acts on every visible form through
     /// the test's handler, which runs on the form's own thread and answers true once it is done with it.
     /// </summary>
     public static class UiDriver
     {
+        private static readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
+        private static Thread uiThread;
+
+        /// <summary>
+        /// Every run uses one STA thread, as Mono's WinForms marshals to the thread that first used it.
+        /// </summary>
         public static void Run(Action action, Func<Form, bool> onForm, int timeoutMs = 60000)
         {
+            if (uiThread == null)
+            {
+                uiThread = new Thread(() => { foreach (Action a in queue.GetConsumingEnumerable()) a(); }) { IsBackground = true };
+                uiThread.SetApartmentState(ApartmentState.STA);
+                uiThread.Start();
+            }
             Exception error = null;
-            var thread = new Thread(() =>
+            var finished = new ManualResetEventSlim();
+            queue.Add(() =>
             {
                 try { action(); }
                 catch (Exception ex) { error = ex; }
+                finished.Set();
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
 
             var done = new HashSet<Form>();
             var deadline = DateTime.Now.AddMilliseconds(timeoutMs);
-            while (!thread.Join(100))
+            while (!finished.Wait(100))
             {
                 if (DateTime.Now > deadline)
                     throw new TimeoutException("The windows were not all handled; open: " +
