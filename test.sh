@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # The one command: installs what is missing (Debian packages, NuGet restore), builds everything,
-# starts what the tests need (MariaDB) and runs the tests under Xvfb. Prints "N passed, N failed".
+# starts what the tests need (MariaDB with LanleDex's database) and runs the tests under Xvfb. Prints "N passed, N failed".
 set -u
 cd "$(dirname "$0")"
 SUDO=""; [ "$(id -u)" -eq 0 ] || SUDO="sudo"
@@ -12,6 +12,14 @@ if [ -n "$missing" ]; then
   $SUDO apt-get update -q >/dev/null
   $SUDO env DEBIAN_FRONTEND=noninteractive apt-get install -y -q --no-install-recommends $missing >/dev/null || exit 1
 fi
+
+# MariaDB for LanleDex: the database, its user and the machines table (001_LanleDex/machines.sql).
+$SUDO service mariadb status >/dev/null 2>&1 || $SUDO service mariadb start >/dev/null || exit 1
+$SUDO mysql -e "CREATE DATABASE IF NOT EXISTS lanledex;
+  CREATE USER IF NOT EXISTS 'lanledex'@'localhost' IDENTIFIED BY 'tajne';
+  CREATE USER IF NOT EXISTS 'lanledex'@'127.0.0.1' IDENTIFIED BY 'tajne';
+  GRANT ALL ON lanledex.* TO 'lanledex'@'localhost'; GRANT ALL ON lanledex.* TO 'lanledex'@'127.0.0.1';" || exit 1
+$SUDO mysql lanledex < 001_LanleDex/machines.sql || exit 1
 
 dotnet build BRIDETOR.sln -nologo -v q || { echo "build failed"; exit 1; }
 

@@ -12,6 +12,8 @@ namespace LanleDex
         /// </summary>
         static void Main()
         {
+            AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(new CustomExHa().UnhandledException);
+
             // Failures while constructing Service1 or running it are written to the log file
             // instead of ending unrecorded.
             try

@@ -21,7 +21,7 @@ namespace LanleDex
     {
         public static string StartPath
         {
-            get { return Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase).Substring(6); }
+            get { return Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath); }
         }
 
         public static string connStr = "";
