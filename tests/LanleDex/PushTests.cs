@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
-using System.Threading;
+using System.Net;
+using System.Net.Sockets;
 using LanleDex;
 using Xunit;
 
@@ -27,24 +27,50 @@ namespace BRIDETOR.Tests.LanleDex
 
         private static string LogFile { get { return Path.Combine(Service1.StartPath, "PUSHservice.log"); } }
 
+        /// <summary>Runs LanleDex.exe under mono-service as the README starts it; gives what it logged.</summary>
+        private static string RunService(Action<Process> whileRunning)
+        {
+            long logStart = File.Exists(LogFile) ? new FileInfo(LogFile).Length : 0;
+            string lockFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".lock");
+            var psi = new ProcessStartInfo("mono-service", string.Format("--no-daemon -l:{0} -d:{1} LanleDex.exe", lockFile, Service1.StartPath))
+                { UseShellExecute = false, RedirectStandardError = true };
+            psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+            using (var p = Process.Start(psi))
+            {
+                p.ErrorDataReceived += (s, e) => { };
+                p.BeginErrorReadLine();
+                whileRunning(p);
+                Assert.True(p.WaitForExit(20000));
+            }
+            return File.ReadAllText(LogFile).Substring((int)logStart);
+        }
+
         [Fact]
         public void Service_StartsUnderMonoService_AnswersAndLogsItsStartAndStop()
         {
             int port = LanleDexService.SetRegistry();
-            long logStart = File.Exists(LogFile) ? new FileInfo(LogFile).Length : 0;
-            string lockFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".lock");
-            var psi = new ProcessStartInfo("mono-service", string.Format("--no-daemon -l:{0} -d:{1} LanleDex.exe", lockFile, Service1.StartPath))
-                { UseShellExecute = false };
-            psi.EnvironmentVariables["MONO_IOMAP"] = "all";
-            using (var p = Process.Start(psi))
+            string log = RunService(p =>
             {
-                var client = new PushClient(port);
-                Assert.StartsWith("GET OPTION FROM: " + sn + "\n", client.Request("/iclock/cdata?SN=" + sn + "&options=all"));
+                Assert.StartsWith("GET OPTION FROM: " + sn + "\n", new PushClient(port).Request("/iclock/cdata?SN=" + sn + "&options=all"));
                 Process.Start("kill", "-TERM " + p.Id).WaitForExit();
-                Assert.True(p.WaitForExit(20000));
-            }
-            string log = File.ReadAllText(LogFile).Substring((int)logStart);
+            });
             Assert.Matches(@"\d\d\.\d\d\.\d{4} \d\d:\d\d:\d\d: Startujem PUSH\n\n.*Sluzba PUSH spustena\n\n(.|\n)*Sluzba PUSH zastavena\n", log);
+        }
+
+        [Fact]
+        public void Service_LogsAnUnhandledException_WhenItsPortIsTaken()
+        {
+            int port = LanleDexService.SetRegistry();
+            var taken = new TcpListener(IPAddress.Any, port);
+            taken.Start();
+            try
+            {
+                Assert.Contains("Chyba: Address already in use", RunService(p => { }));
+            }
+            finally
+            {
+                taken.Stop();
+            }
         }
 
         [Fact]
