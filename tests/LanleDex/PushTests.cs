@@ -4,6 +4,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using Microsoft.Win32;
 using LanleDex;
 using Xunit;
 
@@ -70,6 +72,21 @@ namespace BRIDETOR.Tests.LanleDex
             finally
             {
                 taken.Stop();
+            }
+        }
+
+        [Fact]
+        public void Service_StartsNoListener_WithoutAPushPort()
+        {
+            LanleDexService.SetRegistry();
+            foreach (string port in new[] { null, "0" })
+            {
+                using (var rk = Registry.LocalMachine.CreateSubKey(@"Software\OBRETRA\AttendanceProW\Service"))
+                {
+                    if (port == null) rk.DeleteValue("PUSH_PORT"); else rk.SetValue("PUSH_PORT", port);
+                }
+                Assert.Null(typeof(Service1).GetField("g_myListen", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(new Service1()));
+                Assert.Contains("password=tajne; database=lanledex;", Service1.connStr);
             }
         }
 
