@@ -1,9 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Threading;
 
 namespace BRIDETOR.Tests.Helpers
 {
@@ -25,12 +23,7 @@ namespace BRIDETOR.Tests.Helpers
             process = Process.Start(new ProcessStartInfo("/usr/bin/python3",
                 string.Format("{0} {1} {2}", Path.Combine(RepoDir, "stubs/servicedesk/servicedesk.py"), Port, StoreDir))
                 { UseShellExecute = false });
-            for (int i = 0; i < 100; i++)
-            {
-                try { using (new TcpClient("127.0.0.1", Port)) return; }
-                catch (SocketException) { Thread.Sleep(100); }
-            }
-            throw new InvalidOperationException("servicedesk.py did not start");
+            SmtpServer.WaitForPort(Port, "servicedesk.py");
         }
 
         public string[] Stored { get { return Directory.GetFiles(StoreDir); } }

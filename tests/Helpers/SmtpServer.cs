@@ -25,12 +25,18 @@ namespace BRIDETOR.Tests.Helpers
             process = Process.Start(new ProcessStartInfo("/usr/bin/python3",
                 string.Format("-m aiosmtpd -n -l 127.0.0.1:{0} -c aiosmtpd.handlers.Mailbox {1}", Port, maildir))
                 { UseShellExecute = false });
+            WaitForPort(Port, "aiosmtpd");
+        }
+
+        /// <summary>Waits until a server that was just started listens on the port.</summary>
+        public static void WaitForPort(int port, string server)
+        {
             for (int i = 0; i < 100; i++)
             {
-                try { using (new TcpClient("127.0.0.1", Port)) return; }
+                try { using (new TcpClient("127.0.0.1", port)) return; }
                 catch (SocketException) { Thread.Sleep(100); }
             }
-            throw new InvalidOperationException("aiosmtpd did not start");
+            throw new InvalidOperationException(server + " did not start");
         }
 
         public static int FreePort()
