@@ -108,6 +108,7 @@ namespace BRIDETOR.Tests.InetLib
         {
             var n = new TestNotifySender(true);
             n.Body.Document.WriteText("BODY");
+            n.Body.WriteImageRes(n.Body.AddLinkedResource("logo.png", Png));
 
             Assert.True(n.Send(new List<string> { "a@bridetor.test", "", "a@bridetor.test", "b@bridetor.test" }));
 
@@ -119,6 +120,8 @@ namespace BRIDETOR.Tests.InetLib
             {
                 Assert.Contains("Subject: Oznam", msg);
                 Assert.Matches("HEADER.*BODY.*FOOTER", QuotedPrintable.Decode(msg, Encoding.ASCII).Replace("\n", ""));
+                // Each message carries the whole image, not only the first one sent.
+                Assert.Contains(Convert.ToBase64String(Png), msg);
             }
         }
 
@@ -165,21 +168,24 @@ namespace BRIDETOR.Tests.InetLib
             s.AddAtendee("jan@bridetor.test", "Jan");
             s.AddAlarm(TimeSpan.FromMinutes(15));
 
-            Assert.True(s.Send("jan@bridetor.test"));
+            Assert.True(s.Send(new List<string> { "jan@bridetor.test", "eva@bridetor.test" }));
 
-            string msg = smtp.Messages[0];
-            Assert.Contains("content-type: text/calendar; method=request; charset=iso-8859-2", msg.ToLowerInvariant());
-            // The Maildir keeps the message with LF line ends.
-            string cal = QuotedPrintable.Decode(msg.Substring(msg.IndexOf("BEGIN:VCALENDAR")), Encoding.GetEncoding("iso-8859-2"))
-                .Replace("\n\t", "");
-            Assert.Contains("METHOD:REQUEST\nBEGIN:VEVENT", cal);
-            Assert.Contains("DTSTART:20261214T090000\nDTEND:20261214T103000", cal);
-            Assert.Contains("ORGANIZER;CN=Organizátor:mailto:org@bridetor.test", cal);
-            Assert.Contains("ATTENDEE;RSVP=TRUE;CN=Jan:mailto:jan@bridetor.test", cal);
-            Assert.Contains("DESCRIPTION:Body\\; a\\, b", cal);
-            Assert.Contains("STATUS:CONFIRMED", cal);
-            Assert.Contains("SUMMARY:Porada", cal);
-            Assert.Contains("BEGIN:VALARM\nTRIGGER:-PT15M\nACTION:DISPLAY\nDESCRIPTION:Reminder\nEND:VALARM\nEND:VEVENT\nEND:VCALENDAR", cal);
+            Assert.Equal(2, smtp.Messages.Count);
+            foreach (string msg in smtp.Messages)
+            {
+                Assert.Contains("content-type: text/calendar; method=request; charset=iso-8859-2", msg.ToLowerInvariant());
+                // The Maildir keeps the message with LF line ends.
+                string cal = QuotedPrintable.Decode(msg.Substring(msg.IndexOf("BEGIN:VCALENDAR")), Encoding.GetEncoding("iso-8859-2"))
+                    .Replace("\n\t", "");
+                Assert.Contains("METHOD:REQUEST\nBEGIN:VEVENT", cal);
+                Assert.Contains("DTSTART:20261214T090000\nDTEND:20261214T103000", cal);
+                Assert.Contains("ORGANIZER;CN=Organizátor:mailto:org@bridetor.test", cal);
+                Assert.Contains("ATTENDEE;RSVP=TRUE;CN=Jan:mailto:jan@bridetor.test", cal);
+                Assert.Contains("DESCRIPTION:Body\\; a\\, b", cal);
+                Assert.Contains("STATUS:CONFIRMED", cal);
+                Assert.Contains("SUMMARY:Porada", cal);
+                Assert.Contains("BEGIN:VALARM\nTRIGGER:-PT15M\nACTION:DISPLAY\nDESCRIPTION:Reminder\nEND:VALARM\nEND:VEVENT\nEND:VCALENDAR", cal);
+            }
         }
     }
 }

@@ -214,6 +214,16 @@ namespace BRIDETOR.InetLib.Protocols.Smtp
       {
         msg.Attachments.Add(msgAtt);
       }
+      // Mono's SmtpClient does not rewind the content streams before it writes them, so each
+      // send of the same parts starts them at their beginning here.
+      foreach (AlternateView altView in msg.AlternateViews)
+      {
+        altView.ContentStream.Position = 0;
+        foreach (LinkedResource linkedResource in altView.LinkedResources)
+          linkedResource.ContentStream.Position = 0;
+      }
+      foreach (System.Net.Mail.Attachment msgAtt in msg.Attachments)
+        msgAtt.ContentStream.Position = 0;
 
       return msg;
     }
