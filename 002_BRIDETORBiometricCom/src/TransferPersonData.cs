@@ -311,10 +311,13 @@ namespace BRIDETOR.BiometricCom
 						recDefExpected = false;
 				}
 			}
-			// A short final block is logged but does not fail the load.
+			// A short final block fails the load like every other check.
 			if (result)
 				if (recCount < defCount)
+				{
 					base.LogInvalidFileFormat(string.Format("declared item count={0} actual item count={1}", defCount, recCount));
+					result = false;
+				}
 
 			sr.Close();
 

@@ -57,6 +57,7 @@ namespace BRIDETOR.Tests.BiometricCom
         [InlineData("0|127.0.0.11|1\r\n1|A|1x|0", "invalid card number [1x]")]
         [InlineData("0|127.0.0.11|2\r\n1|A|1|0\r\n1|B|2|0", "duplicate user id [1]")]
         [InlineData("0|127.0.0.11|2\r\n1|A|007|0\r\n2|B|7|0", "duplicate card number [7]")]
+        [InlineData("0|127.0.0.11|3\r\n1|A|1|0", "declared item count=3 actual item count=1")]
         public void FaultyTransferFile_IsLogged_AndNothingIsTransferred(string content, string check)
         {
             t.Add("127.0.0.11", false, "9\tStály\t\t0\t1\t900");
