@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -43,6 +44,8 @@ namespace BRIDETOR.Tests.BiometricCom
         {
             t.Add("127.0.0.21", true, "1,111,10,0,0,0");
             t.Add("127.0.0.22", true);
+            // A panel that answers the search under an address where no terminal connects.
+            File.WriteAllText(Path.Combine(t.Add("127.0.0.23", true), "device"), "MAC=00:17:61:00:00:29,IP=127.0.0.29,SN=SN29,Device=C3-200,Ver=AC Ver 4.3");
             int step = 0;
             bool opened = false;
             string[] found = null, log = null;
@@ -68,8 +71,8 @@ namespace BRIDETOR.Tests.BiometricCom
                     case 0:
                         return !UiDriver.Click(f, "btnSearchDevice");
                     case 1:
-                        if (!UiDriver.Get<Button>(f, "btnSearchDevice").Enabled || lv.Items.Count < 2) { step--; return false; }
-                        found = lv.Items.Cast<ListViewItem>().Select(i => i.Text).OrderBy(s => s).ToArray();
+                        if (!UiDriver.Get<Button>(f, "btnSearchDevice").Enabled || lv.Items.Count < 3) { step--; return false; }
+                        found = lv.Items.Cast<ListViewItem>().Select(i => i.Text + " " + i.ImageIndex).OrderBy(s => s).ToArray();
                         lv.Items.Cast<ListViewItem>().First(i => i.Text.Contains("127.0.0.21")).Selected = true;
                         typeof(FSdkAcpPull).GetMethod("lvDevices_MouseDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic)
                             .Invoke(f, new object[] { lv, null });
@@ -100,7 +103,9 @@ namespace BRIDETOR.Tests.BiometricCom
                 return false;
             });
 
-            Assert.Equal(new[] { "C3-200 [127.0.0.21]", "C3-200 [127.0.0.22]" }, found);
+            // Connected panels get icon 2, the one that cannot be connected icon 1.
+            Assert.Equal(new[] { "C3-200 [127.0.0.21] 2", "C3-200 [127.0.0.22] 2", "C3-200 [127.0.0.29] 1" }, found);
+            Assert.Contains("Searching finished.", log);
             Assert.Equal("Pin=\tCardNo=\tPassword=\tGroup=\tStartTime=\tEndTime=", fields);
             Assert.Equal(new[] { "7,4242,,,,", "8,808,,,," }, t.Rows("127.0.0.21", "user"));
             Assert.Contains("Connected to 127.0.0.21:4370", log);

@@ -128,8 +128,7 @@ namespace BRIDETOR.BiometricCom.Biometric
 		/// <summary>
 		/// Probes the device by connecting twice at most. An open connection is closed first so the
 		/// probe starts fresh. The state records whether only the second attempt worked.
-		/// ConnectInternal throws on failure, so a failed first attempt raises an exception before
-		/// the retry is reached.
+		/// ConnectInternal throws on a failed connect; here that attempt counts as not connected.
 		/// </summary>
 		public void CheckState()
 		{
@@ -139,12 +138,12 @@ namespace BRIDETOR.BiometricCom.Biometric
 			if (this.IsConnected)
 				this.Disconnect();
 
-			this.Connect();
+			try { this.Connect(); } catch (ApplicationException) { }
 			if (this.IsConnected)
 				state = ACPState.acpsOk;
 			else
 			{
-				this.Connect();
+				try { this.Connect(); } catch (ApplicationException) { }
 				if (this.IsConnected)
 					state = ACPState.apcsOkOnSecondConnect;
 				else
