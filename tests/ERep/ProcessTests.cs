@@ -133,6 +133,7 @@ namespace BRIDETOR.Tests.ERep
         public void Process_WithDialogs_ClosedStaysNew_ReportedShowsTheOutcome()
         {
             string shownApp = null, shownError = null, outcome = null;
+            bool closeShownWhole = false;
             UiDriver.Run(() => DotNetIncident().Process(store, true), f => UiDriver.Click(f, "btnClose"));
             Assert.Single(Files("New"));
 
@@ -145,6 +146,7 @@ namespace BRIDETOR.Tests.ERep
                     return UiDriver.Click(f, "btnReport");
                 }
                 outcome = UiDriver.Get<Label>(f, "lState").Text;
+                closeShownWhole = UiDriver.Get<Button>(f, "btnClose").Bottom <= f.ClientSize.Height;
                 return f is FSolSearch && UiDriver.Click(f, "btnClose");
             });
 
@@ -152,6 +154,7 @@ namespace BRIDETOR.Tests.ERep
             Assert.Equal("InvalidOperationException\r\nTerminál neodpovedá", shownError);
             Incident inc = Load(Files("Reported").Single());
             Assert.Equal(string.Format("Hlásenie o probléme bolo prijaté pod číslom {0}.", inc.GlobalId), outcome);
+            Assert.True(closeShownWhole);
             Assert.Single(Files("New"));
         }
 

@@ -57,7 +57,6 @@ namespace BRIDETOR.ERep.UI
       // FSolSearch
       // 
       this.AcceptButton = this.btnClose;
-      this.ClientSize = new System.Drawing.Size(384, 117);
       this.ControlBox = false;
       this.Controls.Add(this.lState);
       this.Controls.Add(this.pbProgress);
@@ -66,6 +65,9 @@ namespace BRIDETOR.ERep.UI
       this.Name = "FSolSearch";
       this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
       this.Text = "Hlásenie o probléme";
+      // Set after Text: without a control box Mono adds the title bar only with the text and
+      // takes its height from a client size set before.
+      this.ClientSize = new System.Drawing.Size(384, 117);
       this.Shown += new System.EventHandler(this.FSolSearch_Shown);
       this.ResumeLayout(false);
     }
