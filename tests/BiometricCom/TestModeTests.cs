@@ -71,7 +71,11 @@ namespace BRIDETOR.Tests.BiometricCom
                     case 0:
                         return !UiDriver.Click(f, "btnSearchDevice");
                     case 1:
-                        if (!UiDriver.Get<Button>(f, "btnSearchDevice").Enabled || lv.Items.Count < 3) { step--; return false; }
+                        // The button may come back while the last report still pumps messages (RefreshDevices) before
+                        // it logs its line: the window is read on the next round.
+                        if (!UiDriver.Get<Button>(f, "btnSearchDevice").Enabled || lv.Items.Count < 3) step--;
+                        return false;
+                    case 2:
                         found = lv.Items.Cast<ListViewItem>().Select(i => i.Text + " " + i.ImageIndex).OrderBy(s => s).ToArray();
                         lv.Items.Cast<ListViewItem>().First(i => i.Text.Contains("127.0.0.21")).Selected = true;
                         typeof(FSdkAcpPull).GetMethod("lvDevices_MouseDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic)
