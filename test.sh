@@ -5,7 +5,7 @@ set -u
 cd "$(dirname "$0")"
 SUDO=""; [ "$(id -u)" -eq 0 ] || SUDO="sudo"
 
-pkgs="mono-complete mono-4.0-service xvfb xauth mariadb-server python3-aiosmtpd gcc"
+pkgs="mono-complete mono-4.0-service xvfb xauth mariadb-server python3-aiosmtpd gcc openssl"
 missing=""
 for p in $pkgs; do dpkg -s "$p" >/dev/null 2>&1 || missing="$missing $p"; done
 if [ -n "$missing" ]; then

@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Text;
 using BRIDETOR.InetLib.Protocols.Http;
 using BRIDETOR.Tests.Helpers;
@@ -35,7 +37,9 @@ namespace BRIDETOR.Tests.InetLib
         [Fact]
         public void Post_WritesFormThenRequestData_AndReadsBinaryAnswer()
         {
-            using (var server = new LocalHttpServer(r => LocalHttpServer.Response(200, "application/octet-stream", new byte[] { 1, 2, 3 })))
+            using (var server = new LocalHttpServer(r => r.Target == "/chunked"
+                ? Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: application/octet-stream\r\nTransfer-Encoding: chunked\r\nConnection: close\r\n\r\n3\r\n\u0004\u0005\u0006\r\n0\r\n\r\n")
+                : LocalHttpServer.Response(200, "application/octet-stream", new byte[] { 1, 2, 3 })))
             {
                 var cli = new HttpClient();
                 cli.Url.FromString(server.BaseUrl + "/upload");
@@ -49,6 +53,36 @@ namespace BRIDETOR.Tests.InetLib
                 Assert.Equal("f=1RAW", server.Requests[0].BodyText);
                 Assert.Equal("application/x-www-form-urlencoded", server.Requests[0].Headers["Content-Type"]);
                 Assert.Equal(new byte[] { 1, 2, 3 }, cli.ResponseBinaryData);
+
+                // An answer of unknown length is read to its end.
+                cli.Url.FromString(server.BaseUrl + "/chunked");
+                Assert.Equal(HttpClientResult.hcrOK, cli.Read());
+                Assert.Equal(new byte[] { 4, 5, 6 }, cli.ResponseBinaryData);
+            }
+        }
+
+        [Fact]
+        public void AcceptAllCertificates_HoldsForItsOwnClientAlone()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "tls-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            var cert = new ProcessStartInfo("openssl", "req -x509 -newkey rsa:2048 -nodes -keyout key.pem -out cert.pem -subj /CN=localhost -days 1")
+                { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardError = true };
+            using (var p = Process.Start(cert)) { p.StandardError.ReadToEnd(); p.WaitForExit(); }
+            int port = SmtpServer.FreePort();
+            // openssl's test server answers every GET with a page, over TLS with a self-signed certificate.
+            using (var server = Process.Start(new ProcessStartInfo("openssl", "s_server -quiet -www -cert cert.pem -key key.pem -accept 127.0.0.1:" + port)
+                { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                SmtpServer.WaitForPort(port, "openssl s_server");
+                var trusting = new HttpClient { AcceptAllCertificates = true };
+                var careful = new HttpClient();
+                trusting.Url.FromString("https://127.0.0.1:" + port + "/");
+                careful.Url.FromString("https://127.0.0.1:" + port + "/");
+
+                Assert.Equal(HttpClientResult.hcrOK, trusting.Read());
+                Assert.Equal(HttpClientResult.hcrSSLFailure, careful.Read());
+                server.Kill();
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
 using System.Net.Mail;
 using System.Text;
 using BRIDETOR.InetLib.Notifications;
@@ -78,8 +79,11 @@ namespace BRIDETOR.Tests.InetLib
             m.ConnectionParams.AuthUser = "user";
             m.ConnectionParams.AuthPass = "secret";
             m.ConnectionParams.EnableSSL = true;
+            var validation = ServicePointManager.ServerCertificateValidationCallback;
             Assert.ThrowsAny<Exception>(() => m.SendMail());
             Assert.Empty(smtp.Messages);
+            // The send leaves the process-wide certificate callback as it found it.
+            Assert.Same(validation, ServicePointManager.ServerCertificateValidationCallback);
         }
 
         private class TestNotifySender : NotifySender

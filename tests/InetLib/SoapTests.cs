@@ -1,3 +1,6 @@
+using System;
+using System.Globalization;
+using System.Threading;
 using BRIDETOR.InetLib.Protocols.Http;
 using BRIDETOR.InetLib.Protocols.Soap;
 using BRIDETOR.Tests.Helpers;
@@ -45,14 +48,19 @@ namespace BRIDETOR.Tests.InetLib
             using (var server = new LocalHttpServer(Answer))
             {
                 var caller = Caller(server, "/ok.asmx");
-                caller.Invoke();
+                caller.Method.AddParameter("from", SoapValueType.svtDateTime, new DateTime(2026, 12, 13, 8, 0, 0));
+                CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+                // A culture with another calendar writes the date as SOAP reads it all the same.
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("th-TH");
+                try { caller.Invoke(); }
+                finally { Thread.CurrentThread.CurrentCulture = culture; }
 
                 Assert.Equal("Jana Nováková", caller.Result.Value);
                 var req = server.Requests[0];
                 Assert.Equal("POST", req.Method);
                 Assert.Equal("application/soap+xml; charset=utf-8", req.Headers["Content-Type"]);
                 Assert.Contains("<soap12:Envelope", req.BodyText);
-                Assert.Matches("<soap12:Body>\\s*<GetName xmlns=\"urn:att\">\\s*<id>42</id>\\s*</GetName>\\s*</soap12:Body>", req.BodyText);
+                Assert.Matches("<soap12:Body>\\s*<GetName xmlns=\"urn:att\">\\s*<id>42</id>\\s*<from>2026-12-13T08:00:00</from>\\s*</GetName>\\s*</soap12:Body>", req.BodyText);
             }
         }
 

@@ -53,11 +53,6 @@ namespace BRIDETOR.InetLib.Protocols.Http
       // The cookie container must exist before the first request, because CreateRequest attaches
       // it whenever useCookies is true.
       ClearCookies();
-      // Assigning the process-wide ServicePointManager callback means the last HttpClient
-      // constructed decides certificate validation for every HTTP request in the process,
-      // including those from other instances.
-      System.Net.ServicePointManager.ServerCertificateValidationCallback =
-      new RemoteCertificateValidationCallback(RemoteCertificateValidation);
       form                    = new HttpForm();
       requestData             = null;
       responseDataType        = HttpResponseDataType.TextData;
@@ -175,9 +170,14 @@ namespace BRIDETOR.InetLib.Protocols.Http
         // data and leaves url and form untouched.
         httpWebResponse = webExc.Response as HttpWebResponse;
         if (!AnalyzeWebException(webExc, ref httpClientResult))
+        {
+          // The error response is not saved, so it is closed here to release its connection.
+          if (httpWebResponse != null)
+            httpWebResponse.Close();
           throw new ApplicationException(
             String.Format("Unknown WebException with status {0}.", webExc.Status),
             webExc);
+        }
       }
 
       // This runs on both the success and the mapped-error paths, so a 404 page body replaces the
@@ -209,6 +209,10 @@ namespace BRIDETOR.InetLib.Protocols.Http
       request.UserAgent = "Mozilla/5.0 (Windows NT 6.1; WOW64; rv:8.0.1) Gecko/20100101 Firefox/8.0.1";
       request.KeepAlive = true;
       request.AllowAutoRedirect = true;
+      // Certificate validation is set on this request alone, so AcceptAllCertificates of one client
+      // decides for its own requests and for no other request in the process.
+      request.ServerCertificateValidationCallback =
+      new RemoteCertificateValidationCallback(RemoteCertificateValidation);
 
       // credentials
       request.Credentials = null;
@@ -432,8 +436,8 @@ namespace BRIDETOR.InetLib.Protocols.Http
             SaveTextResponse(responseStream, respEnc);
             break;
           case HttpResponseDataType.BinaryData:
-            // The cast truncates ContentLength, and a length of -1 (unknown, for example with
-            // chunked responses) leaves ResponseBinaryData null.
+            // The cast truncates ContentLength; a length of -1 (unknown, for example with chunked
+            // responses) reads the stream to its end.
             SaveBinaryResponse(responseStream, (int)response.ContentLength);
             break;
         }
@@ -467,9 +471,16 @@ namespace BRIDETOR.InetLib.Protocols.Http
 
     private void SaveBinaryResponse(Stream respStream, int dataLength)
     {
-      // A zero or negative length skips reading, so ResponseBinaryData stays null rather than
-      // becoming an empty array.
-      if (dataLength <= 0)
+      // An unknown length (-1) reads up to the end of the stream; a zero length skips reading, so
+      // ResponseBinaryData stays null rather than becoming an empty array.
+      if (dataLength < 0)
+      {
+        MemoryStream data = new MemoryStream();
+        respStream.CopyTo(data);
+        responseBinaryData = data.ToArray();
+        return;
+      }
+      if (dataLength == 0)
         return;
 
       BinaryReader binaryReader = new BinaryReader(respStream);

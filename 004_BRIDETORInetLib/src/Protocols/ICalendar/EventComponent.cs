@@ -63,7 +63,7 @@ namespace BRIDETOR.InetLib.Protocols.ICalendar
 		}
 
 		private void SaveProperties(ICalData objData) {
-			objData.AddProperty("DTSTAMP", DateTime.Now, false);
+			objData.AddProperty("DTSTAMP", DateTime.UtcNow, true);
 			string uid = string.Format("{0}@{1}", ICalData.FormatDateTime(DateTime.Now, false), Guid.NewGuid());
 			objData.AddProperty("UID", uid);
 
@@ -74,7 +74,7 @@ namespace BRIDETOR.InetLib.Protocols.ICalendar
 
 			objData.AddProperty("CLASS", "PUBLIC");
 			// The date and time that a resource was created.
-			objData.AddProperty("CREATED", DateTime.Now, false);
+			objData.AddProperty("CREATED", DateTime.UtcNow, true);
 			// Descriptive text for the calendar component.
 			objData.AddProperty("DESCRIPTION", ICalData.FormatText(this.description));
 			// The intended venue of the calendar component.

@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Net;
 using System.Net.Mail;
+using System.Net.Security;
 using System.Net.Mime;
 using System.IO;
 
@@ -154,12 +156,26 @@ namespace BRIDETOR.InetLib.Protocols.Smtp
     /// </summary>
     public bool SendMail()
     { // exceptions are thrown
-      SmtpClient client = connParams.CreateSmtpClient();
-      if (client == null)
-        return false;
+      // CreateSmtpClient sets the process-wide certificate callback for SSL; the one it replaces is
+      // put back after the send, so the setting holds for this mail alone.
+      RemoteCertificateValidationCallback prevValidation = ServicePointManager.ServerCertificateValidationCallback;
+      // The client is disposed after the send, which ends its SMTP session; the message is not,
+      // because its views and attachments belong to this sender and go out again on the next send.
+      using (SmtpClient client = connParams.CreateSmtpClient())
+      {
+        if (client == null)
+          return false;
 
-      MailMessage message = CreateMessage();
-      client.Send(message);
+        MailMessage message = CreateMessage();
+        try
+        {
+          client.Send(message);
+        }
+        finally
+        {
+          ServicePointManager.ServerCertificateValidationCallback = prevValidation;
+        }
+      }
 
       return true;
     }
@@ -235,7 +251,7 @@ namespace BRIDETOR.InetLib.Protocols.Smtp
   {
     public static bool IsValidEMail(string eMail)
     {
-      Regex emailRegex = new Regex(@"\w+([-+.]\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*");
+      Regex emailRegex = new Regex(@"^\w+([-+.]\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*$");
       return emailRegex.IsMatch(eMail);
     }
   }

@@ -37,7 +37,7 @@ namespace BRIDETOR.InetLib.Protocols.Smtp
 			string extMimeType = ContentTypeByExtension(fileName);
 			try {
 				IntPtr mime;
-				int r = FindMimeFromData(System.IntPtr.Zero, fileName, data, buffLen, extMimeType, FMFD_URLASFILENAME, out mime, 0);
+				int r = FindMimeFromData(System.IntPtr.Zero, fileName, data, Math.Min(data.Length, buffLen), extMimeType, FMFD_URLASFILENAME, out mime, 0);
 				if (r != 0) {
 					throw Marshal.GetExceptionForHR(r);
 				}
@@ -45,7 +45,7 @@ namespace BRIDETOR.InetLib.Protocols.Smtp
 				Marshal.FreeCoTaskMem(mime);
 				return mimeType;
 			} catch {
-				return "application/octet-stream";
+				return extMimeType;
 			}
 		}
 
@@ -87,7 +87,7 @@ namespace BRIDETOR.InetLib.Protocols.Smtp
 				case ".MP3":  return "audio/mpeg";
 				case ".OGG":  return "application/ogg";
 				case ".WMA":  return "audio/x-ms-wma";
-				case ".WMV":  return "audio/x-ms-wmv";
+				case ".WMV":  return "video/x-ms-wmv";
 				case ".SWF":  return "application/x-shockwave-flash";
 
 				case ".AVI":  return "video/avi";
@@ -95,7 +95,7 @@ namespace BRIDETOR.InetLib.Protocols.Smtp
 
 				case ".MPG":
 				case ".MPEG": return "video/mpeg";
-				case ".QT":   return "video/mpeg";
+				case ".QT":   return "video/quicktime";
 
 				default:
 					return "application/octet-stream";

@@ -159,6 +159,8 @@ namespace BRIDETOR.InetLib.Protocols.Smtp
 			if (enableSSL) {
 				// Handler for remote certificate validation
 				// from http://msdn.microsoft.com/en-us/library/office/dd633677%28v=exchg.80%29.aspx
+				// SmtpClient has no callback of its own: MailSender.SendMail puts the previous one back
+				// after the send.
 				ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(RemoteCertificateValidation);
 			}
 

@@ -75,9 +75,9 @@ namespace BRIDETOR.InetLib.Protocols.Soap
             {
                 if (x.NodeType == XmlNodeType.Element && (x as XmlElement).LocalName == "Text")
                 {
-                    // When there are several Text elements, the last one wins; InnerXml keeps any
-                    // markup and entities unescaped.
-                    reason = x.InnerXml;
+                    // When there are several Text elements, the last one wins; InnerText gives the
+                    // text with its entities decoded.
+                    reason = x.InnerText;
                 }
             }
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 
 namespace BRIDETOR.InetLib.Protocols.Soap
@@ -42,8 +43,8 @@ namespace BRIDETOR.InetLib.Protocols.Soap
 
                 case SoapValueType.svtDateTime:
                     // Always writes local time with no offset or fraction, e.g.
-                    // 2020-03-05T14:07:09.
-                    return ((DateTime)val).ToString("yyyy-MM-ddTHH:mm:ss");
+                    // 2020-03-05T14:07:09, in the Gregorian calendar whatever the current culture.
+                    return ((DateTime)val).ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
 
                 case SoapValueType.svtBase64Binary:
                     return Convert.ToBase64String((byte[])val);
