@@ -30,7 +30,7 @@ namespace BRIDETOR.Tests.ERep
             inc.SysInfo.DbSystem = DatabaseSystem.dsInformix;
             inc.EventInfo.IncType = IncidentType.itManagedException;
             inc.EventInfo.SetModule("/opt/app/Dochádzka.exe");
-            inc.EventInfo.SaveError(new TracedException("vonkajšia", "  at A.B.Outer () [0x00001] in /src/b.cs:9 ",
+            inc.EventInfo.SaveError(new TracedException("vonkajšia <a & b>", "  at A.B.Outer () [0x00001] in /src/b.cs:9 ",
                 new TracedException("vnútorná", "  at A.B.Inner (int x) [0x00002] in /src/b.cs:3 ")));
             var ms = new MemoryStream();
             inc.Save(ms);
@@ -46,7 +46,7 @@ namespace BRIDETOR.Tests.ERep
             Assert.Equal(-1, back.AppInfo.AppUptime);
             Assert.Equal("Dochádzka.exe", back.EventInfo.ModuleFName);
             Assert.Equal(inc.EventInfo.Time.ToString(), back.EventInfo.Time.ToString());
-            Assert.Equal(new[] { "vnútorná", "vonkajšia" }, back.EventInfo.ErrorList.Select(e => e.Description).ToArray());
+            Assert.Equal(new[] { "vnútorná", "vonkajšia <a & b>" }, back.EventInfo.ErrorList.Select(e => e.Description).ToArray());
             Assert.Equal(SubSystemType.ssApplication, back.EventInfo.GetSubSystem());
 
             Assert.Throws<ApplicationException>(() => back.Load(Encoding.ASCII.GetBytes("<other/>")));
@@ -57,14 +57,17 @@ namespace BRIDETOR.Tests.ERep
         public void CallStack_ParsesMonoAndWindowsTraces()
         {
             var mono = new CallStack();
+            // A rethrown exception's trace has a line between its parts that names no method.
             mono.InitFromStackTrace("  at Firma.Modul.Trieda.Metoda (int a, string b) [0x00002] in /src/Trieda.cs:42 \n" +
+                "--- End of stack trace from previous location where exception was thrown ---\n" +
                 "  at Firma.Trieda.Druha () [0x00001] in <0123456789abcdef0123456789abcdef>:0 ");
             var frames = mono.Cast<StackFrame>().ToList();
-            Assert.Equal(2, frames.Count);
+            Assert.Equal(3, frames.Count);
             Assert.Equal(new object[] { "Firma.Modul", "Trieda", "Metoda", "int a, string b", "/src/Trieda.cs", 42 },
                 new object[] { frames[0].NSpace, frames[0].ClassName, frames[0].MethodName, frames[0].MethodParams, frames[0].SrcFile, frames[0].SrcLine });
-            Assert.Equal("Druha", frames[1].MethodName);
-            Assert.False(frames[1].HasSourceLocation);
+            Assert.Equal("", frames[1].MethodName);
+            Assert.Equal("Druha", frames[2].MethodName);
+            Assert.False(frames[2].HasSourceLocation);
 
             var windows = new CallStack();
             windows.InitFromStackTrace("   at Firma.Trieda.Metoda(Int32 a) in C:\\src\\Trieda.cs:line 7\r\n   at Firma.Trieda.Druha()");

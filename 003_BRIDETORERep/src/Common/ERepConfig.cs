@@ -68,7 +68,7 @@ namespace BRIDETOR.ERep.Common
           return defaultValue;
         }
 
-        return valueNode.InnerXml;
+        return valueNode.InnerText;
       }
       catch
       {

@@ -101,8 +101,9 @@ namespace BRIDETOR.ERep.Debugger
 
 		/// <summary>
 		/// Parses a row such as "at NS.Cls.Method(int a) in C:\f.cs:line 42" or, from Mono,
-		/// "at NS.Cls.Method (int a) [0x00002] in /f.cs:42"; a row without '(' or ')' makes
-		/// Substring throw.
+		/// "at NS.Cls.Method (int a) [0x00002] in /f.cs:42"; a row without '(', such as the
+		/// "--- End of stack trace from previous location ---" line of a rethrown exception, leaves
+		/// the frame empty.
 		/// </summary>
 		public void InitFromStackTraceRow(string stackTraceRow)
 		{
@@ -115,6 +116,8 @@ namespace BRIDETOR.ERep.Debugger
 
 			//Split function signature and source location
 			stackTraceRow = stackTraceRow.TrimStart(' ').TrimEnd(' ');
+			if (stackTraceRow.IndexOf('(') < 0)
+				return;
 			// Everything before the first '(' is the dotted method name.
 			string fSig = stackTraceRow.Substring(0, stackTraceRow.IndexOf('(')).TrimEnd(' ');
 			stackTraceRow = stackTraceRow.Remove(0, stackTraceRow.IndexOf('(') + 1);
@@ -207,22 +210,22 @@ namespace BRIDETOR.ERep.Debugger
 							address = long.Parse(xNode.InnerXml);
 							break;
 						case "namespace":
-							nSpace = xNode.InnerXml;
+							nSpace = xNode.InnerText;
 							break;
 						case "class":
-							className = xNode.InnerXml;
+							className = xNode.InnerText;
 							break;
 						case "method":
-							methodName = xNode.InnerXml;
+							methodName = xNode.InnerText;
 							break;
 						case "params":
-							methodParams = xNode.InnerXml;
+							methodParams = xNode.InnerText;
 							break;
 						case "offset":
 							offset = long.Parse(xNode.InnerXml);
 							break;
 						case "srcfname":
-							srcFile = xNode.InnerXml;
+							srcFile = xNode.InnerText;
 							break;
 						case "srcline":
 							srcLine = int.Parse(xNode.InnerXml);

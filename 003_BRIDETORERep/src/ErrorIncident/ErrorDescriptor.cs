@@ -110,13 +110,13 @@ namespace BRIDETOR.ERep.ErrorIncident
 					switch (exceptionNode.Name)
 					{
 						case "errorcode":
-							errorCode = exceptionNode.InnerXml;
+							errorCode = exceptionNode.InnerText;
 							break;
 						case "description":
-							description = exceptionNode.InnerXml;
+							description = exceptionNode.InnerText;
 							break;
 						case "command":
-							command = exceptionNode.InnerXml;
+							command = exceptionNode.InnerText;
 							break;
 						case "callstack":
 							// Frames are added to the existing call stack rather than replacing

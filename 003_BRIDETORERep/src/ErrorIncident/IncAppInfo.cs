@@ -133,11 +133,11 @@ namespace BRIDETOR.ERep.ErrorIncident
 						break;
 
 					case "version":
-						version = node.InnerXml;
+						version = node.InnerText;
 						break;
 
 					case "username":
-						userName = node.InnerXml;
+						userName = node.InnerText;
 						break;
 
 					case "appuptime":
@@ -151,7 +151,7 @@ namespace BRIDETOR.ERep.ErrorIncident
 						break;
 
 					case "clientid":
-						clientId = node.InnerXml;
+						clientId = node.InnerText;
 						break;
 				}
 			}

@@ -170,10 +170,10 @@ namespace BRIDETOR.ERep.ErrorIncident
 							incType = (IncidentType)int.Parse(iiNode.InnerXml);
 							break;
 						case "modulepath":
-							modulePath = iiNode.InnerXml;
+							modulePath = iiNode.InnerText;
 							break;
 						case "modulename":
-							moduleFName = iiNode.InnerXml;
+							moduleFName = iiNode.InnerText;
 							break;
 						case "error":
 							ErrorDescriptor errorDsc = new ErrorDescriptor();

@@ -85,13 +85,13 @@ namespace BRIDETOR.ERep.ErrorIncident
 					switch (ssiNode.Name)
 					{
             case "osversion":
-              osVersion = ssiNode.InnerXml;
+              osVersion = ssiNode.InnerText;
               break;
 						case "machine":
-							machineName = ssiNode.InnerXml;
+							machineName = ssiNode.InnerText;
 							break;
 						case "user":
-							userName = ssiNode.InnerXml;
+							userName = ssiNode.InnerText;
 							break;
 						case "dbsystem":
 							// Stored as the enum's integer value; a non-numeric value makes
@@ -99,7 +99,7 @@ namespace BRIDETOR.ERep.ErrorIncident
 							dbSystem = (DatabaseSystem)int.Parse(ssiNode.InnerXml);
 							break;
 						case "dbversion":
-							dbVersion = ssiNode.InnerXml;
+							dbVersion = ssiNode.InnerText;
 							break;
 					}
 				}

@@ -80,11 +80,12 @@ namespace BRIDETOR.ERep.ErrorIncident
     public void Save()
     {
       // FileMode.Create truncates an existing file, so saving again overwrites the previous
-      // incident file.
-      FileStream fs = new FileStream(filename, FileMode.Create);
-      Save(fs);
-      fs.Flush();
-      fs.Close();
+      // incident file. The file is closed even when writing fails.
+      using (FileStream fs = new FileStream(filename, FileMode.Create))
+      {
+        Save(fs);
+        fs.Flush();
+      }
     }
 
     public void Save(Stream stream)

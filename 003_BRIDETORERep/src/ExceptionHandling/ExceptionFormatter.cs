@@ -39,7 +39,7 @@ namespace BRIDETOR.ERep.ExceptionHandling
 
 		public Exception BaseException
 		{
-			get { return fullExc.GetBaseException(); }
+			get { return fullExc == null ? null : fullExc.GetBaseException(); }
 		}
 
 		public string BaseSignature

@@ -123,15 +123,22 @@ namespace BRIDETOR.ERep.Process
           hWndOwner = owner.Handle;
 
         mapi.Logon(hWndOwner);
-        mapi.AddRecip(erepEmail, erepEmail, false);
+        try
+        {
+          mapi.AddRecip(erepEmail, erepEmail, false);
 
-        string txtHead = String.Format("ERep Incident [{0}]", inc.GetIncidentId());
-        string txtBody = "Technické informácie o probléme.";
+          string txtHead = String.Format("ERep Incident [{0}]", inc.GetIncidentId());
+          string txtBody = "Technické informácie o probléme.";
 
-        // Attaches the saved file, so the incident must have been saved to disk before this call.
-        mapi.Attach(inc.Filename);
-        mapi.Send(txtHead, txtBody);
-        mapi.Logoff();
+          // Attaches the saved file, so the incident must have been saved to disk before this call.
+          mapi.Attach(inc.Filename);
+          mapi.Send(txtHead, txtBody);
+        }
+        finally
+        {
+          // The MAPI session is closed when attaching or sending fails too.
+          mapi.Logoff();
+        }
       }
       catch
       {

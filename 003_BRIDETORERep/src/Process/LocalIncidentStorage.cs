@@ -57,16 +57,16 @@ namespace BRIDETOR.ERep.Process
 
     public void MoveToReported(Incident inc)
     {
-      // Deletes the New copy, then saves to Reported, which also changes the incident's Filename
-      // to the Reported path.
-      string path = Path.Combine(DirNew, GetIncidentFilename(inc.LocalId));
-      if (File.Exists(path))
-      {
-        File.Delete(path);
-      }
-
-      path = Path.Combine(DirReported, GetIncidentFilename(inc.LocalId));
+      // Saves to Reported, which also changes the incident's Filename to the Reported path, then
+      // deletes the New copy, so an incident whose save fails stays in New.
+      string newPath = Path.Combine(DirNew, GetIncidentFilename(inc.LocalId));
+      string path = Path.Combine(DirReported, GetIncidentFilename(inc.LocalId));
       inc.Save(path);
+
+      if (File.Exists(newPath))
+      {
+        File.Delete(newPath);
+      }
     }
 
     private static int GetIncidentId(string filename)
