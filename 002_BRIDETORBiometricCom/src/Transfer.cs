@@ -14,6 +14,10 @@ namespace BRIDETOR.BiometricCom
 	{
 		public string tranferFile;
 		public bool verboseLogging;
+		/// <summary>
+		/// Set when a terminal could not be served; the transfer file is then kept for another run.
+		/// </summary>
+		protected bool terminalFailed;
 		private TerminalType terminalType;
 		protected Terminal terminal;
 		private string logFile;
@@ -42,9 +46,10 @@ namespace BRIDETOR.BiometricCom
 
 				this.LogVerbose("Data transfer completed.");
 				
-				// Deletion happens only after RunTransfer returns without throwing; a file that is
-				// missing also returns early with no deletion.
-				this.RemoveFile();
+				// Deletion happens only after RunTransfer returns without throwing and every terminal
+				// was served; a file that is missing also returns early with no deletion.
+				if (!this.terminalFailed)
+					this.RemoveFile();
 			}
 			catch (Exception exc)
 			{

@@ -38,8 +38,8 @@ namespace BRIDETOR.BiometricCom
 			base.LogInfo(string.Format("Transferring data to terminal [{1}] {0}...", termDef.terminalIP, termDef.terminalType));
 			base.LogVerbose(string.Format("Record count in transfer file: {0}", termDef.personList.Count));
 			
-			// A failure on one terminal is logged and swallowed so the remaining terminals are
-			// still processed.
+			// A failure on one terminal is logged and recorded, so the remaining terminals are
+			// still processed and the transfer file is kept.
 			try
 			{
 				base.ConnectTerminal(termDef.terminalType, termDef.terminalIP, 4370);
@@ -57,6 +57,7 @@ namespace BRIDETOR.BiometricCom
 			catch (Exception exc)
 			{
 				base.LogException(exc);
+				base.terminalFailed = true;
 			}
 			finally
 			{

@@ -74,12 +74,15 @@ namespace BRIDETOR.Tests.BiometricCom
             Assert.Contains("Transfer file [" + Path.Combine(t.Root, "none.txt") + "] not found", Terminals.Log());
 
             t.Add("127.0.0.11", false);
-            new TransferPersonData { tranferFile = t.TransferFile("0|127.0.0.99|1", "1|A|1|0", "1|127.0.0.98|1", "1|A|1|0", "0|127.0.0.11|1", "1|A|1|0") }.Run();
+            string file = t.TransferFile("0|127.0.0.99|1", "1|A|1|0", "1|127.0.0.98|1", "1|A|1|0", "0|127.0.0.11|1", "1|A|1|0");
+            new TransferPersonData { tranferFile = file }.Run();
 
             string log = Terminals.Log();
             Assert.Contains("Cannot connect to terminal [127.0.0.99].", log);
             Assert.Contains("PLCommPro communication error [pecConnectionAttemptFailed].", log);
             Assert.Equal(new[] { "1\tA\t\t0\t1\t1" }, t.Rows("127.0.0.11", "users"));
+            // The terminals that were not served keep their data in the file for another run.
+            Assert.True(File.Exists(file));
         }
 
         [Fact]
