@@ -48,6 +48,7 @@ namespace LanleDex
                             (string)rk.GetValue("DBPort"),
                             (string)rk.GetValue("DBDatabase")
                             );
+            rk.Close();
 
             rk = Registry.LocalMachine.CreateSubKey(@"Software\OBRETRA\AttendanceProW\Service");
             string sPort = "0";
@@ -131,9 +132,8 @@ namespace LanleDex
         protected override void OnStop()
         {
             AddLog("Sluzba PUSH zastavena");
-            // Kill ends the process, including the listener thread, so the log line must be
-            // written before it.
-            Process.GetCurrentProcess().Kill();
+            // The listener runs on a background thread, which ends with the process once the
+            // service has reported that it stopped.
         }
 
         public static void AddLog(string riadok)

@@ -43,10 +43,11 @@ namespace LanleDex
             return pom;
         }
         /// <summary>
-        /// Retry counter shared by every call and every thread, and never reset, so after 15
-        /// failures in the process lifetime no further query is retried.
+        /// Retries of the query that fails now, one count for each thread; a query that succeeds or
+        /// gives up sets it back to 0, so every query is retried up to 15 times.
         /// </summary>
-        static int Attemps = 0;
+        [ThreadStatic]
+        static int Attemps;
         public System.Data.DataTable spustiQuery(string query)
         {
 
@@ -70,6 +71,7 @@ namespace LanleDex
             try
             {
                 adapter2.Fill(dataset);
+                Attemps = 0;
             }
             catch (Exception ex)
             {
@@ -85,6 +87,10 @@ namespace LanleDex
                     return dt;
                 }
                 c = ex.Message;
+                // The retries are used up: the error goes to the caller rather than an empty result.
+                Attemps = 0;
+                conn2.Close();
+                throw;
             }
             try
             {

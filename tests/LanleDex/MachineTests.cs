@@ -1,5 +1,6 @@
 using System.Data;
 using LanleDex;
+using MySql.Data.MySqlClient;
 using Xunit;
 
 namespace BRIDETOR.Tests.LanleDex
@@ -64,15 +65,16 @@ namespace BRIDETOR.Tests.LanleDex
         }
 
         [Fact]
-        public void SpustiQuery_RetriesAFailingQuery_FifteenTimesInTheProcess()
+        public void SpustiQuery_RetriesEachFailingQuery_FifteenTimes_ThenThrows()
         {
             LanleDexService.Query("CREATE TABLE IF NOT EXISTS retry_probe (x INT)");
             LanleDexService.Query("DELETE FROM retry_probe");
 
-            // Each attempt inserts a row before its second statement fails.
-            Assert.Null(new funkcie().spustiQuery("INSERT INTO retry_probe VALUES (1); SELECT * FROM no_such_table"));
+            // Each attempt inserts a row before its second statement fails; the next query has its own retries.
+            for (int i = 0; i < 2; i++)
+                Assert.Throws<MySqlException>(() => new funkcie().spustiQuery("INSERT INTO retry_probe VALUES (1); SELECT * FROM no_such_table"));
 
-            Assert.Equal(16L, LanleDexService.Query("SELECT COUNT(*) FROM retry_probe").Rows[0][0]);
+            Assert.Equal(32L, LanleDexService.Query("SELECT COUNT(*) FROM retry_probe").Rows[0][0]);
             LanleDexService.Query("DROP TABLE retry_probe");
             Assert.Equal(1, new funkcie().spustiQuery("SELECT 1").Rows.Count);
         }

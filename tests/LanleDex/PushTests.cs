@@ -55,6 +55,9 @@ namespace BRIDETOR.Tests.LanleDex
             {
                 Assert.StartsWith("GET OPTION FROM: " + sn + "\n", new PushClient(port).Request("/iclock/cdata?SN=" + sn + "&options=all"));
                 Process.Start("kill", "-TERM " + p.Id).WaitForExit();
+                // The service stops as a service does: mono-service ends normally.
+                Assert.True(p.WaitForExit(20000));
+                Assert.Equal(0, p.ExitCode);
             });
             Assert.Matches(@"\d\d\.\d\d\.\d{4} \d\d:\d\d:\d\d: Startujem PUSH\n\n.*Sluzba PUSH spustena\n\n(.|\n)*Sluzba PUSH zastavena\n", log);
         }
