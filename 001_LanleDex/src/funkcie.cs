@@ -44,7 +44,7 @@ namespace LanleDex
         }
         /// <summary>
         /// Retries of the query that fails now, one count for each thread; a query that succeeds or
-        /// gives up sets it back to 0, so every query is retried up to 15 times.
+        /// uses up its retries sets it back to 0, so every query is retried up to 15 times.
         /// </summary>
         [ThreadStatic]
         static int Attemps;
