@@ -74,15 +74,22 @@ namespace BRIDETOR.Tests.InetLib
             using (var server = Process.Start(new ProcessStartInfo("openssl", "s_server -quiet -www -cert cert.pem -key key.pem -accept 127.0.0.1:" + port)
                 { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true }))
             {
-                SmtpServer.WaitForPort(port, "openssl s_server");
-                var trusting = new HttpClient { AcceptAllCertificates = true };
-                var careful = new HttpClient();
-                trusting.Url.FromString("https://127.0.0.1:" + port + "/");
-                careful.Url.FromString("https://127.0.0.1:" + port + "/");
+                try
+                {
+                    SmtpServer.WaitForPort(port, "openssl s_server");
+                    var trusting = new HttpClient { AcceptAllCertificates = true };
+                    var careful = new HttpClient();
+                    string url = "https://127.0.0.1:" + port + "/";
+                    trusting.Url.FromString(url);
+                    careful.Url.FromString(url);
 
-                Assert.Equal(HttpClientResult.hcrOK, trusting.Read());
-                Assert.Equal(HttpClientResult.hcrSSLFailure, careful.Read());
-                server.Kill();
+                    Assert.Equal(HttpClientResult.hcrOK, trusting.Read());
+                    Assert.Equal(HttpClientResult.hcrSSLFailure, careful.Read());
+                }
+                finally
+                {
+                    server.Kill();
+                }
             }
         }
 
