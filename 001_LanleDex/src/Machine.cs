@@ -26,7 +26,7 @@ namespace LanleDex
         private string devvar;
         private int usercount;
         private int fpcount;
-        private int acccount;
+        private int logcount;
         private string ip;
         private string code;
         private string session;
@@ -66,10 +66,6 @@ namespace LanleDex
         private const string DEV_VAR = "DevVar";
         private const string USER_COUNT = "UserCount";
         private const string FP_COUNT = "FpCount";
-        /// <summary>
-        /// This column is read and written through the LogCount property, which is backed by the
-        /// acccount field.
-        /// </summary>
         private const string LOG_COUNT = "LogCount";
         private const string IP = "IPAddress";
         private const string CODE = "RegisterCode";
@@ -151,7 +147,7 @@ namespace LanleDex
 
         public int UserCount { get { return usercount; } set { usercount = value; } }
         public int FPCount { get { return fpcount; } set { fpcount = value; } }
-        public int LogCount { get { return acccount; } set { acccount = value; } }
+        public int LogCount { get { return logcount; } set { logcount = value; } }
 
         public string IPAddress { get { return ip; } set { ip = value; } }
         public string RegisterCode { get { return code; } set { code = value; } }
@@ -253,8 +249,7 @@ namespace LanleDex
         {
             string dbSelect = "SELECT * FROM " + TABLENAME + " WHERE " + SERIAL + "='" + Esc(serialNumber) + "'";
             DataTable result = funkciestatic.spustiQuery(dbSelect);
-            int count = result.Rows.Count;
-            return count;
+            return result.Rows.Count;
         }
 
         /// <summary>

@@ -27,8 +27,7 @@ namespace LanleDex
             }
             catch (Exception ex)
             {
-                string line = ex.Message;
-                CustomExHa.AddLog(line + " " + ex.StackTrace);
+                CustomExHa.AddLog(ex.Message + " " + ex.StackTrace);
             }
 
 		}

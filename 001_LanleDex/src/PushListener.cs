@@ -14,13 +14,13 @@ namespace LanleDex
     {
         public delegate bool OnCtrlPushServiceFun();
         public delegate void OnUpdateDevInfo(string text);
-        public delegate void OnRmoteVeriry(string text);
+        public delegate void OnRemoteVerify(string text);
         public delegate void OnRealTime(string text);
         public delegate void OnDoorStatus(string text);
 
         public event OnCtrlPushServiceFun OnCtrlPushService;
         public event OnUpdateDevInfo OnUpdateDeviceInfo;
-        public event OnRmoteVeriry OnRemoteV;
+        public event OnRemoteVerify OnRemoteV;
         public event OnRealTime OnRealT;
         public event OnDoorStatus OnDoorS;
 

@@ -67,7 +67,7 @@ namespace LanleDex
                 g_myListen = new PushListener();
                 g_myListen.OnCtrlPushService += new PushListener.OnCtrlPushServiceFun(CtrlPushService);
                 g_myListen.OnUpdateDeviceInfo += new PushListener.OnUpdateDevInfo(UpdateDeviceInfo);
-                g_myListen.OnRemoteV += new PushListener.OnRmoteVeriry(RemoteVerify);
+                g_myListen.OnRemoteV += new PushListener.OnRemoteVerify(RemoteVerify);
                 g_myListen.OnRealT += new PushListener.OnRealTime(myListen_OnRealT);
                 g_myListen.OnDoorS += new PushListener.OnDoorStatus(ShowDoorStatus);
                 
@@ -172,10 +172,7 @@ namespace LanleDex
                 // generovanie vektora pre XOR operáciu (XOR - na to aby dva rovnaké texty vždy nedaly rovnaké šifry)
                 Cipher.IV = ByteConverter.GetBytes("IV__HERE");
 
-                byte[] key = Cipher.Key;
-                byte[] IV = Cipher.IV;
-
-                ICryptoTransform encryptor = Cipher.CreateDecryptor();
+                ICryptoTransform decryptor = Cipher.CreateDecryptor();
 
                 string text = "";
                 // Dashes are dropped, so the dashed form BitConverter.ToString produces, like
@@ -186,9 +183,9 @@ namespace LanleDex
                 }
 
                 byte[] textArray = ToByteArray(text);
-                byte[] encryptedtText = encryptor.TransformFinalBlock(textArray, 0, textArray.Length);
+                byte[] decryptedText = decryptor.TransformFinalBlock(textArray, 0, textArray.Length);
 
-                return ByteConverter.GetString(encryptedtText);
+                return ByteConverter.GetString(decryptedText);
             }
             catch
             {

@@ -14,11 +14,8 @@ namespace LanleDex
     {
         public string NextID(string tabulka)
         {
-            funkcie pom = new funkcie();
-
-
             // Throws if the table does not exist, since Rows is empty.
-            return pom.spustiQuery("SHOW TABLE STATUS LIKE '" + MySqlHelper.EscapeString(tabulka) + "'").Rows[0]["Auto_increment"].ToString();
+            return spustiQuery("SHOW TABLE STATUS LIKE '" + MySqlHelper.EscapeString(tabulka) + "'").Rows[0]["Auto_increment"].ToString();
         }
 
         public DateTime DBCas()
@@ -28,8 +25,7 @@ namespace LanleDex
             {
                 string query = "SELECT NOW() FROM licencia";
 
-                funkcie f = new funkcie();
-                System.Data.DataTable dt = f.spustiQuery(query);
+                DataTable dt = spustiQuery(query);
                 pom = (DateTime)(dt.Rows[0][0]);
             }
             catch
@@ -47,48 +43,40 @@ namespace LanleDex
         /// uses up its retries sets it back to 0, so every query is retried up to 15 times.
         /// </summary>
         [ThreadStatic]
-        static int Attemps;
-        public System.Data.DataTable spustiQuery(string query)
+        static int Attempts;
+        public DataTable spustiQuery(string query)
         {
 
 
-            DateTime start = DateTime.Now;
             // Define a connection object.
 
             DataTable dt = new DataTable();
-            DataTable _dt = new DataTable();
-            _dt.Columns.Add("test", typeof(int));
-            string c = "";
             DataSet dataset = new DataSet();
 
-            MySqlDataAdapter adapter2 = new MySqlDataAdapter();
             MySqlConnection conn2 = new MySqlConnection();
             conn2.ConnectionString = Service1.connStr;
             conn2.Open();
-            adapter2 = new MySqlDataAdapter(query, conn2);
+            MySqlDataAdapter adapter2 = new MySqlDataAdapter(query, conn2);
            
-            string sss;
             try
             {
                 adapter2.Fill(dataset);
-                Attemps = 0;
+                Attempts = 0;
             }
-            catch (Exception ex)
+            catch
             {
-                c = ex.Message;
                 // On failure, waits 10 ms and calls itself on a new connection; the retried result
                 // is returned as is.
-                if (Attemps < 15)
+                if (Attempts < 15)
                 {
                     System.Threading.Thread.Sleep(10);
-                    Attemps += 1;
+                    Attempts += 1;
                     conn2.Close();
                     dt = spustiQuery(query);
                     return dt;
                 }
-                c = ex.Message;
                 // The retries are used up: the error goes to the caller rather than an empty result.
-                Attemps = 0;
+                Attempts = 0;
                 conn2.Close();
                 throw;
             }
@@ -106,32 +94,18 @@ namespace LanleDex
                 }
 
             }
-            catch (Exception ex)
+            catch
             {
-                c = ex.Message;
-
-                if (Attemps < 15)
+                if (Attempts < 15)
                 {
 
-                    Attemps += 1;
+                    Attempts += 1;
                     conn2.Close();
                     dt = spustiQuery(query);
                     return dt;
 
                 }
-                c = ex.Message;
-
-
-
             }
-
-            sss = "null";
-            if (dt != null)
-            {
-                sss = dt.Rows.Count.ToString();
-            }
-
-
 
             conn2.Close();
 			
@@ -147,10 +121,7 @@ namespace LanleDex
 
         public string ZistiPremennu(string nazov)
         {
-            funkcie f = new funkcie();
-            System.Data.DataTable dt = new System.Data.DataTable();
-
-            dt = f.spustiQuery("SELECT * FROM premenne WHERE nazov='" + MySqlHelper.EscapeString(nazov) + "' LIMIT 1");
+            DataTable dt = spustiQuery("SELECT * FROM premenne WHERE nazov='" + MySqlHelper.EscapeString(nazov) + "' LIMIT 1");
             if (dt != null)
             {
                 // Returns "" both when the setting is missing and when the query returned no
