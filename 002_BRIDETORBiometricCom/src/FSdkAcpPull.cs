@@ -4,13 +4,14 @@ using System.Text;
 using System.Windows.Forms;
 using System.ComponentModel;
 using System.Threading;
+using BRIDETOR.BiometricCom.Biometric;
 
 namespace BRIDETOR.BiometricCom
 {
     public partial class FSdkAcpPull : Form
     {
-        private BRIDETOR.BiometricCom.Biometric.AcpPullTerminal terminal;
-        private List<BRIDETOR.BiometricCom.Biometric.AcpPullTerminal> acpList;
+        private AcpPullTerminal terminal;
+        private List<AcpPullTerminal> acpList;
         private BackgroundWorker bw;
 
         public FSdkAcpPull()
@@ -18,7 +19,7 @@ namespace BRIDETOR.BiometricCom
             InitializeComponent();
             // One terminal object is reused for every connection; its address and port are set at
             // each connect.
-            terminal = new BRIDETOR.BiometricCom.Biometric.AcpPullTerminal();
+            terminal = new AcpPullTerminal();
             RefreshState();
 
             InitDataTables();
@@ -27,15 +28,15 @@ namespace BRIDETOR.BiometricCom
         private void InitDataTables()
         {
             cbTables.Items.Clear();
-            cbTables.Items.Add(BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.DataTableToString(BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.DataTable.dtUser));
-            cbTables.Items.Add(BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.DataTableToString(BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.DataTable.dtUserAuthorize));
-            cbTables.Items.Add(BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.DataTableToString(BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.DataTable.dtHoliday));
-            cbTables.Items.Add(BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.DataTableToString(BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.DataTable.dtTimeZone));
-            cbTables.Items.Add(BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.DataTableToString(BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.DataTable.dtTransaction));
-            cbTables.Items.Add(BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.DataTableToString(BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.DataTable.dtFirstCard));
-            cbTables.Items.Add(BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.DataTableToString(BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.DataTable.dtMultiCard));
-            cbTables.Items.Add(BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.DataTableToString(BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.DataTable.dtInOutFun));
-            cbTables.Items.Add(BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.DataTableToString(BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.DataTable.dtTemplateV10));
+            cbTables.Items.Add(AcpPullTerminal.DataTableToString(AcpPullTerminal.DataTable.dtUser));
+            cbTables.Items.Add(AcpPullTerminal.DataTableToString(AcpPullTerminal.DataTable.dtUserAuthorize));
+            cbTables.Items.Add(AcpPullTerminal.DataTableToString(AcpPullTerminal.DataTable.dtHoliday));
+            cbTables.Items.Add(AcpPullTerminal.DataTableToString(AcpPullTerminal.DataTable.dtTimeZone));
+            cbTables.Items.Add(AcpPullTerminal.DataTableToString(AcpPullTerminal.DataTable.dtTransaction));
+            cbTables.Items.Add(AcpPullTerminal.DataTableToString(AcpPullTerminal.DataTable.dtFirstCard));
+            cbTables.Items.Add(AcpPullTerminal.DataTableToString(AcpPullTerminal.DataTable.dtMultiCard));
+            cbTables.Items.Add(AcpPullTerminal.DataTableToString(AcpPullTerminal.DataTable.dtInOutFun));
+            cbTables.Items.Add(AcpPullTerminal.DataTableToString(AcpPullTerminal.DataTable.dtTemplateV10));
             cbTables.SelectedIndex = 0;
         }
 
@@ -132,7 +133,7 @@ namespace BRIDETOR.BiometricCom
         {
             try
             {
-                BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.DataTable actDataTable = GetActDataTable();
+                AcpPullTerminal.DataTable actDataTable = GetActDataTable();
                 int cnt = terminal.GetDeviceDataCount(actDataTable);
                 AddLog(String.Format("GetDeviceDataCount({0})={1}", GetActTableName(), cnt));
             }
@@ -146,8 +147,8 @@ namespace BRIDETOR.BiometricCom
         {
             try
             {
-                BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.DataTable actDataTable = GetActDataTable();
-                BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.TableData td = terminal.GetDeviceData(actDataTable);
+                AcpPullTerminal.DataTable actDataTable = GetActDataTable();
+                AcpPullTerminal.TableData td = terminal.GetDeviceData(actDataTable);
                 AddLog(String.Format("Data for table [{0}]:", GetActTableName()));
                 StringBuilder sb = new StringBuilder();
                 // The first log line lists the field names, and each record then gets a line of
@@ -162,7 +163,7 @@ namespace BRIDETOR.BiometricCom
 
                 for (int i = 0; i < td.RecordCount; i++)
                 {
-                    BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.TableRecord rec = td.Records[i];
+                    AcpPullTerminal.TableRecord rec = td.Records[i];
                     AddLog(rec.ToString());
                 }
             }
@@ -184,8 +185,8 @@ namespace BRIDETOR.BiometricCom
 
             try
             {
-                BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.DataTable actDataTable = GetActDataTable();
-                BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.TableData td = terminal.GetDeviceData(actDataTable);
+                AcpPullTerminal.DataTable actDataTable = GetActDataTable();
+                AcpPullTerminal.TableData td = terminal.GetDeviceData(actDataTable);
                 StringBuilder sb = new StringBuilder();
                 for (int n = 0; n < td.FieldCount; n++)
                 {
@@ -214,12 +215,12 @@ namespace BRIDETOR.BiometricCom
             }
             try
             {
-                BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.DataTable actDataTable = GetActDataTable();
+                AcpPullTerminal.DataTable actDataTable = GetActDataTable();
                 // Any "=" in the text makes it pass through unchanged as tab-separated field=value
                 // pairs. A single value that contains "=" therefore also switches to this format.
                 if (!sRec.Contains("="))
                 {
-                    BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.TableData td = terminal.GetDeviceData(actDataTable);
+                    AcpPullTerminal.TableData td = terminal.GetDeviceData(actDataTable);
                     // Without an "=", the text is read as comma-separated values matched to the
                     // fields by position. With fields f1, f2, f3, "7,abc" becomes "f1=7\tf2=abc"
                     // and f3 is left out. Empty entries are dropped, so "1,,2" puts 2 in f2, not
@@ -264,7 +265,7 @@ namespace BRIDETOR.BiometricCom
 
             try
             {
-                BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.DataTable actDataTable = GetActDataTable();
+                AcpPullTerminal.DataTable actDataTable = GetActDataTable();
                 terminal.DeleteDeviceData(actDataTable, field, val);
                 AddLog(String.Format("Deleting data from {0} where {1}={2}", actDataTable, field, val));
             }
@@ -278,9 +279,9 @@ namespace BRIDETOR.BiometricCom
         /// The table is found again from its display name, so every name that InitDataTables adds
         /// must be accepted by DataTableFromString.
         /// </summary>
-        private BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.DataTable GetActDataTable()
+        private AcpPullTerminal.DataTable GetActDataTable()
         {
-            return BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.DataTableFromString(GetActTableName());
+            return AcpPullTerminal.DataTableFromString(GetActTableName());
         }
 
         private String GetActTableName()
@@ -294,7 +295,7 @@ namespace BRIDETOR.BiometricCom
         {
             // A new list is made for every search, and it must exist before RefreshDevices and the
             // worker lock on it, because locking on null throws.
-            acpList = new List<BRIDETOR.BiometricCom.Biometric.AcpPullTerminal>();
+            acpList = new List<AcpPullTerminal>();
             // Disabling the button stops a second search from starting while the worker still uses
             // bw and acpList.
             btnSearchDevice.Enabled = false;
@@ -365,7 +366,7 @@ namespace BRIDETOR.BiometricCom
             }
 
             bw.ReportProgress(0);
-            List<BRIDETOR.BiometricCom.Biometric.AcpPullTerminal> newACPs = BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.SearchDevices();
+            List<AcpPullTerminal> newACPs = AcpPullTerminal.SearchDevices();
             lock (acpList)
             {
                 acpList.AddRange(newACPs);
@@ -374,7 +375,7 @@ namespace BRIDETOR.BiometricCom
             bw.ReportProgress(1);
             Thread.Sleep(500);
 
-            foreach (BRIDETOR.BiometricCom.Biometric.AcpPullTerminal acp in acpList)
+            foreach (AcpPullTerminal acp in acpList)
             {
                 acp.CheckState();
                 bw.ReportProgress(2);
@@ -393,23 +394,23 @@ namespace BRIDETOR.BiometricCom
             ListViewItem lvi;
             lock (acpList)
             {
-                foreach (BRIDETOR.BiometricCom.Biometric.AcpPullTerminal acp in acpList)
+                foreach (AcpPullTerminal acp in acpList)
                 {
                     text = String.Format("{0} [{1}]", acp.Device, acp.IPAddress);
                     lvi = new ListViewItem(text);
                     lvi.Tag = acp;     //toto je nesmierne dolezite, v tagu je ulozeny objekt terminalu, kvoli jeho prepojeniu so samotnym terminalom:
                     switch (acp.State)
                     {
-                        case BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.ACPState.acpsUnknown:
+                        case AcpPullTerminal.ACPState.acpsUnknown:
                             lvi.ImageIndex = 0 /*ico1*/;
                             break;
-                        case BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.ACPState.acpsOk:
+                        case AcpPullTerminal.ACPState.acpsOk:
                             lvi.ImageIndex = 2; /*ico3*/
                             break;
-                        case BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.ACPState.acpsError:
+                        case AcpPullTerminal.ACPState.acpsError:
                             lvi.ImageIndex = 1; /*ico2*/
                             break;
-                        case BRIDETOR.BiometricCom.Biometric.AcpPullTerminal.ACPState.apcsOkOnSecondConnect:
+                        case AcpPullTerminal.ACPState.apcsOkOnSecondConnect:
                             lvi.ImageIndex = 3; /*ico4*/
                             break;
                     }
@@ -432,7 +433,7 @@ namespace BRIDETOR.BiometricCom
             ListViewItem item = lvDevices.SelectedItems[0];
             // This local hides the form's terminal field. Only the address is copied to tbIP;
             // connecting still uses the form's own terminal object.
-            BRIDETOR.BiometricCom.Biometric.AcpPullTerminal terminal = item.Tag as BRIDETOR.BiometricCom.Biometric.AcpPullTerminal;
+            AcpPullTerminal terminal = item.Tag as AcpPullTerminal;
             tbIP.Text = terminal.IPAddress;
 
             // Index 1 is the Panel API tab, by the order in which the tabs were added.

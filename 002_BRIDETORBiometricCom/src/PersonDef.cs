@@ -43,20 +43,20 @@ namespace BRIDETOR.BiometricCom
         /// Maps the 0/1 level onto the SDK scale: 1 becomes SuperAdmin (3), not Enroller (1), so
         /// the numbers must not be cast directly.
         /// </summary>
-        public BRIDETOR.BiometricCom.Biometric.ZKEMKeeperUserPrivilege PrivilegeZKEM
+        public ZKEMKeeperUserPrivilege PrivilegeZKEM
         {
             get
             {
                 switch (privilege)
                 {
                     case 0:
-                        return BRIDETOR.BiometricCom.Biometric.ZKEMKeeperUserPrivilege.CommonUser;
+                        return ZKEMKeeperUserPrivilege.CommonUser;
 
                     case 1:
-                        return BRIDETOR.BiometricCom.Biometric.ZKEMKeeperUserPrivilege.SuperAdmin;
+                        return ZKEMKeeperUserPrivilege.SuperAdmin;
                 }
 
-                return BRIDETOR.BiometricCom.Biometric.ZKEMKeeperUserPrivilege.CommonUser;
+                return ZKEMKeeperUserPrivilege.CommonUser;
             }
         }
 

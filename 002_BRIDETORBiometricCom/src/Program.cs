@@ -44,14 +44,12 @@ namespace BRIDETOR.BiometricCom
 
         private static void GlobalExceptionHandler(Exception exc)
         {
-            ERep.ErrorIncident.ApplicationType appType =
-                ERep.ErrorIncident.ApplicationType.atBiometricCom;
+            ApplicationType appType = ApplicationType.atBiometricCom;
 
             AssemblyName appName = Assembly.GetExecutingAssembly().GetName();
             // TickCount is milliseconds, so dividing by 1000 gives whole seconds.
-            long runningTime = ((System.Environment.TickCount - appStart) / 1000);
-            ERep.ErrorIncident.DatabaseSystem databaseSystem =
-                ERep.ErrorIncident.DatabaseSystem.dsNoDbSystem;
+            long runningTime = ((Environment.TickCount - appStart) / 1000);
+            DatabaseSystem databaseSystem = DatabaseSystem.dsNoDbSystem;
 
             IncidentProcessor incidentProcessor = new IncidentProcessor();
 
@@ -135,7 +133,7 @@ namespace BRIDETOR.BiometricCom
             }
             else
             {
-                transfer.tranferFile = transferFile;
+                transfer.transferFile = transferFile;
             }
 
             // Presence is enough: "-v" returns an empty string, not null.

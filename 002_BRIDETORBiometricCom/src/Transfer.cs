@@ -12,7 +12,7 @@ namespace BRIDETOR.BiometricCom
 	/// </summary>
 	public abstract class Transfer
 	{
-		public string tranferFile;
+		public string transferFile;
 		public bool verboseLogging;
 		/// <summary>
 		/// Set when a terminal could not be served; the transfer file is then kept for another run.
@@ -65,11 +65,11 @@ namespace BRIDETOR.BiometricCom
 
 		private bool CheckFile()
 		{
-			this.LogVerbose(string.Format("Checking transfer file [{0}].", this.tranferFile));
+			this.LogVerbose(string.Format("Checking transfer file [{0}].", this.transferFile));
 
-			if (!File.Exists(this.tranferFile))
+			if (!File.Exists(this.transferFile))
 			{
-				this.LogInfo(string.Format("Transfer file [{0}] not found", this.tranferFile));
+				this.LogInfo(string.Format("Transfer file [{0}] not found", this.transferFile));
 				return false;
 			}
 
@@ -78,8 +78,8 @@ namespace BRIDETOR.BiometricCom
 		}
 		private void RemoveFile()
 		{
-			this.LogVerbose(string.Format("Removing transfer file [{0}]...", this.tranferFile));
-			File.Delete(this.tranferFile);
+			this.LogVerbose(string.Format("Removing transfer file [{0}]...", this.transferFile));
+			File.Delete(this.transferFile);
 		}
 		protected void ConnectTerminal(TerminalType tt, string IP, int port)
 		{

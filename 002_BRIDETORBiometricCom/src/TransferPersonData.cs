@@ -25,7 +25,7 @@ namespace BRIDETOR.BiometricCom
 		{
 			if (!this.LoadFile())
 			{
-				base.LogVerbose(string.Format("Error loading transfer file [{0}].", base.tranferFile));
+				base.LogVerbose(string.Format("Error loading transfer file [{0}].", base.transferFile));
 				return;
 			}
 
@@ -178,7 +178,7 @@ namespace BRIDETOR.BiometricCom
 		{
 			bool result = true;
 
-			base.LogInfo(string.Format("Loading transfer file=[{0}]",base.tranferFile));
+			base.LogInfo(string.Format("Loading transfer file=[{0}]",base.transferFile));
 			this.transferDef = new List<TerminalDef>();
 
 			TerminalDef termDef = null;
@@ -186,7 +186,7 @@ namespace BRIDETOR.BiometricCom
 			int recCount = 0;
 			int defCount = 0;
 
-			StreamReader sr = new StreamReader(base.tranferFile, Encoding.GetEncoding(1250));
+			StreamReader sr = new StreamReader(base.transferFile, Encoding.GetEncoding(1250));
 			while (!sr.EndOfStream)
 			{
 				string fileRec = sr.ReadLine();

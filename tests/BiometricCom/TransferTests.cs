@@ -61,7 +61,7 @@ namespace BRIDETOR.Tests.BiometricCom
         public void FaultyTransferFile_IsLogged_AndNothingIsTransferred(string content, string check)
         {
             t.Add("127.0.0.11", false, "9\tStály\t\t0\t1\t900");
-            new TransferPersonData { tranferFile = t.TransferFile(content) }.Run();
+            new TransferPersonData { transferFile = t.TransferFile(content) }.Run();
 
             Assert.Contains("Invalid file format (" + check + ").", Terminals.Log());
             Assert.Equal(new[] { "9\tStály\t\t0\t1\t900" }, t.Rows("127.0.0.11", "users"));
@@ -70,12 +70,12 @@ namespace BRIDETOR.Tests.BiometricCom
         [Fact]
         public void MissingFile_AndUnreachableTerminals_AreLogged_AndTheNextTerminalIsServed()
         {
-            new TransferPersonData { tranferFile = Path.Combine(t.Root, "none.txt") }.Run();
+            new TransferPersonData { transferFile = Path.Combine(t.Root, "none.txt") }.Run();
             Assert.Contains("Transfer file [" + Path.Combine(t.Root, "none.txt") + "] not found", Terminals.Log());
 
             t.Add("127.0.0.11", false);
             string file = t.TransferFile("0|127.0.0.99|1", "1|A|1|0", "1|127.0.0.98|1", "1|A|1|0", "0|127.0.0.11|1", "1|A|1|0");
-            new TransferPersonData { tranferFile = file }.Run();
+            new TransferPersonData { transferFile = file }.Run();
 
             string log = Terminals.Log();
             Assert.Contains("Cannot connect to terminal [127.0.0.99].", log);

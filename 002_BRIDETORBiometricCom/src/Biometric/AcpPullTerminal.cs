@@ -311,11 +311,11 @@ namespace BRIDETOR.BiometricCom.Biometric
 			const int buffSize = 10 * 1024 * 1024;
 			byte[] buff = new byte[buffSize];
 			string tableStr = DataTableToString(table);
-			string filter = "*";
+			string fields = "*";
+			string filter = string.Empty;
 			string options = string.Empty;
-			string datFmt = string.Empty;
 
-			int res = PLCommPro.GetDeviceData(connHandle, ref buff[0], buffSize, tableStr, filter, options, datFmt);
+			int res = PLCommPro.GetDeviceData(connHandle, ref buff[0], buffSize, tableStr, fields, filter, options);
 			if (res < 0)
 				ThrowErrorCode((PLCErrorCode)res);
 
