@@ -123,23 +123,23 @@ namespace BRIDETOR.ERep.Debugger
 			stackTraceRow = stackTraceRow.Remove(0, stackTraceRow.IndexOf('(') + 1);
 
 			//Parse function signature
-			string[] wHole = fSig.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
+			string[] nameParts = fSig.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
 
 			nSpace = String.Empty;
-			if (wHole.Length > 0)
+			if (nameParts.Length > 0)
 			{
-				for (int i = wHole.Length - 1; i >= 0; i--)
+				for (int i = nameParts.Length - 1; i >= 0; i--)
 				{
-					if (i == wHole.Length - 1)
-						this.methodName = wHole[i];
-					else if (i == wHole.Length - 2)
-						this.className = wHole[i];
+					if (i == nameParts.Length - 1)
+						this.methodName = nameParts[i];
+					else if (i == nameParts.Length - 2)
+						this.className = nameParts[i];
 					else
 					{
 						if (nSpace.Length > 0)
 							nSpace = "." + nSpace;
 
-						nSpace = wHole[i] + nSpace;
+						nSpace = nameParts[i] + nSpace;
 					}
 				}
 			}

@@ -130,12 +130,12 @@ namespace BRIDETOR.ERep.ExceptionHandling
 			StringBuilder sbStackTrace = new StringBuilder();
 
 			// The first frame is where the exception was thrown; only its source line is quoted.
-			StackItem lastItem = csItems[0];
+			StackItem firstItem = csItems[0];
 
 			//Выводим строку исходного кода, которая привела к исключению	
-			if (lastItem.HasSourceFile)
+			if (firstItem.HasSourceFile)
 			{
-				string sourceInfo = lastItem.GetSourceInfo();
+				string sourceInfo = firstItem.GetSourceInfo();
 
 				if (!String.IsNullOrEmpty(sourceInfo))
 					sbStackTrace.Append("\r\n" + sourceInfo + "\r\n\r\n");

@@ -118,7 +118,7 @@ namespace BRIDETOR.ERep.Process
         MapiWrapper mapi = new MapiWrapper();
 
         // Without an owner window the MAPI dialogs get a zero handle.
-        IntPtr hWndOwner = (IntPtr)0;
+        IntPtr hWndOwner = IntPtr.Zero;
         if(owner != null)
           hWndOwner = owner.Handle;
 

@@ -93,9 +93,9 @@ namespace BRIDETOR.ERep.Process
       return Math.Abs(str.GetHashCode());
     }
 
-    private static string GetIncidentFilename(int localIndId)
+    private static string GetIncidentFilename(int localId)
     {
-      return String.Format("{0}{1}.{2}", incFNPrefix, localIndId, incFNExt);
+      return String.Format("{0}{1}.{2}", incFNPrefix, localId, incFNExt);
     }
   }
 }
