@@ -1,18 +1,19 @@
 using System;
-using System.Web.UI;
+using BRIDETOR.InetLib.Protocols.ICalendar;
+using BRIDETOR.InetLib.Protocols.Smtp;
 
 namespace BRIDETOR.InetLib.Notifications
 {
 	public class ICalEventSender : SenderBase
 	{
-		Protocols.ICalendar.ICalendarObject ico;
-		Protocols.ICalendar.EventComponent iEvent;
+		ICalendarObject ico;
+		EventComponent iEvent;
 
 		public ICalEventSender()
 			:base()
 		{
-			ico = new Protocols.ICalendar.ICalendarObject();
-			iEvent = new Protocols.ICalendar.EventComponent();
+			ico = new ICalendarObject();
+			iEvent = new EventComponent();
 			ico.AddComponent(iEvent);
 		}
 
@@ -69,39 +70,39 @@ namespace BRIDETOR.InetLib.Notifications
 			get { return iEvent.sequence; }
 			set { iEvent.sequence = value; }
 		}
-		public Protocols.ICalendar.EventStatus Status {
+		public EventStatus Status {
 			get { return iEvent.status; }
 			set { iEvent.status = value; }
 		}
-		public Protocols.ICalendar.EventTimeTransparency Transparency {
+		public EventTimeTransparency Transparency {
 			get { return iEvent.transparency; }
 			set { iEvent.transparency = value; }
 		}
 
 		protected void SetOrganizer(string email, string commonName) {
-			iEvent.organizer = new Protocols.ICalendar.ICalPerson();
+			iEvent.organizer = new ICalPerson();
 			iEvent.organizer.email = email;
 			iEvent.organizer.commonName = commonName;
 		}
 
 		public void AddAtendee(string email, string commonName) {
-			Protocols.ICalendar.ICalPerson calPerson = new Protocols.ICalendar.ICalPerson();
+			ICalPerson calPerson = new ICalPerson();
 			calPerson.email = email;
 			calPerson.commonName = commonName;
 			iEvent.AddAttendee(calPerson);
 		}
 
 		public void AddAlarm(TimeSpan duration) {
-			Protocols.ICalendar.AlarmComponent alarmComp = new Protocols.ICalendar.AlarmComponent();
+			AlarmComponent alarmComp = new AlarmComponent();
 			alarmComp.duration = duration;
 			iEvent.AddAlarm(alarmComp);
 		}
 
 		protected override void PrepareForSending() {
-			Protocols.ICalendar.ICalendarStream stream = new Protocols.ICalendar.ICalendarStream();
+			ICalendarStream stream = new ICalendarStream();
 			stream.AddCalendar(ico);
 
-			BRIDETOR.InetLib.Protocols.Smtp.ICalendarProvider icalProvider = new Protocols.Smtp.ICalendarProvider(stream);
+			ICalendarProvider icalProvider = new ICalendarProvider(stream);
 			mailSender.AddAlternateView(icalProvider);
 		}
 	}

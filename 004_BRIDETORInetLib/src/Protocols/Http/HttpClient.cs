@@ -41,7 +41,7 @@ namespace BRIDETOR.InetLib.Protocols.Http
     {
       url                     = new Url();
       method                  = HttpClientMethod.hrmGet;
-      contentType             = new System.Net.Mime.ContentType("application/x-www-form-urlencoded");
+      contentType             = new ContentType("application/x-www-form-urlencoded");
       authorizationType       = HttpAuthorizationType.atNone;
       authorizationCredential = new NetworkCredential();
       proxyType               = HttpProxyType.hptDefaultProxyServer;
@@ -329,11 +329,7 @@ namespace BRIDETOR.InetLib.Protocols.Http
     #region send request
     private HttpWebResponse SendRequest()
     { // exceptions WebException & co are thrown
-      HttpWebResponse httpWebResponse = null;
-
-      httpWebResponse = (HttpWebResponse)request.GetResponse();
-
-      return httpWebResponse;
+      return (HttpWebResponse)request.GetResponse();
     }
 
     private bool AnalyzeWebException(WebException webExc, ref HttpClientResult res)

@@ -63,7 +63,7 @@ namespace BRIDETOR.InetLib.Protocols.Http
         //-------------
         public string GetData()
         {
-            return BRIDETOR.InetLib.Common.UrlQuery.ToString(formVals);
+            return UrlQuery.ToString(formVals);
         }
     }
 }

@@ -68,9 +68,9 @@ namespace BRIDETOR.InetLib.Protocols.ICalendar
 			objData.AddProperty("UID", uid);
 
 			// The date and time that the calendar component began.
-			SaveDTDValue(objData, "DTSTART", this.dtStart, this.onlyDate);
+			SaveDateTimeValue(objData, "DTSTART", this.dtStart, this.onlyDate);
 			// The date and time that the calendar component ends.
-			SaveDTDValue(objData, "DTEND", this.dtEnd, this.onlyDate);
+			SaveDateTimeValue(objData, "DTEND", this.dtEnd, this.onlyDate);
 
 			objData.AddProperty("CLASS", "PUBLIC");
 			// The date and time that a resource was created.
@@ -135,7 +135,7 @@ namespace BRIDETOR.InetLib.Protocols.ICalendar
 			objData.AddProperty(propName, string.Format("mailto:{0}", person.email), dpList);
 		}
 
-		private static void SaveDTDValue(ICalData objData, string propName, DateTime dtVal, bool onlyDate) {
+		private static void SaveDateTimeValue(ICalData objData, string propName, DateTime dtVal, bool onlyDate) {
 			if (!onlyDate) {
 				objData.AddProperty(propName, dtVal, false);
 				return;

@@ -38,9 +38,7 @@ namespace BRIDETOR.InetLib.Protocols.ICalendar
         //------------------
         public string GetMethodStr()
         {
-            Method m = method;
-
-            switch (m)
+            switch (method)
             {
                 case Method.mRequest:        return "REQUEST";
             }

@@ -32,7 +32,7 @@ namespace BRIDETOR.InetLib.Protocols.Smtp
     private HtmlBodyProvider htmlBody;
     private List<AlternateView> alternateViews;
     // attachements
-    private List<System.Net.Mail.Attachment> attachments;
+    private List<Attachment> attachments;
 
     #region constructor & destructor
     public MailSender()
@@ -102,9 +102,9 @@ namespace BRIDETOR.InetLib.Protocols.Smtp
 
       body     = String.Empty;
       htmlBody = new HtmlBodyProvider();
-      alternateViews = new List<System.Net.Mail.AlternateView>();
+      alternateViews = new List<AlternateView>();
 
-      attachments = new List<System.Net.Mail.Attachment>();
+      attachments = new List<Attachment>();
     }
     #region recipients
     public void ClearRecipients()
@@ -138,7 +138,7 @@ namespace BRIDETOR.InetLib.Protocols.Smtp
       MemoryStream mem = new MemoryStream(data);
       ContentType ct = new ContentType(MimeSolver.FindDataContentType(fileName, data));
       ct.Name = fileName;
-      System.Net.Mail.Attachment attForMail = new System.Net.Mail.Attachment(mem, ct);
+      Attachment attForMail = new Attachment(mem, ct);
       attachments.Add(attForMail);
     }
     #endregion
@@ -193,40 +193,35 @@ namespace BRIDETOR.InetLib.Protocols.Smtp
       if (!String.IsNullOrEmpty(replyTo))
         msg.ReplyTo = new MailAddress(replyTo);
       // // recipients
-      MailAddress maTo; foreach (string strTo in recipientTo)
+      foreach (string strTo in recipientTo)
       {
-        maTo = new MailAddress(strTo);
-        msg.To.Add(maTo);
+        msg.To.Add(new MailAddress(strTo));
       }
-      MailAddress maCc; foreach (string strCc in recipientCc)
+      foreach (string strCc in recipientCc)
       {
-        maCc = new MailAddress(strCc);
-        msg.CC.Add(maCc);
+        msg.CC.Add(new MailAddress(strCc));
       }
-      MailAddress maBcc; foreach (string strBcc in recipientBcc)
+      foreach (string strBcc in recipientBcc)
       {
-        maBcc = new MailAddress(strBcc);
-        msg.Bcc.Add(maBcc);
+        msg.Bcc.Add(new MailAddress(strBcc));
       }
       // // message's common properties
       msg.Subject = subject;
       msg.Priority = priority;
       // // text + html body
       msg.Body = body;
-      AlternateView av;
       // The HTML view is added before any custom views, so it comes first in the multipart
       // alternative.
       if (!htmlBody.IsEmpty)
       {
-        av = htmlBody.GetAlternateView(msg.BodyEncoding);
-        msg.AlternateViews.Add(av);
+        msg.AlternateViews.Add(htmlBody.GetAlternateView(msg.BodyEncoding));
       }
       foreach (AlternateView altView in alternateViews)
       {
         msg.AlternateViews.Add(altView);
       }
       // // attachments
-      foreach (System.Net.Mail.Attachment msgAtt in attachments)
+      foreach (Attachment msgAtt in attachments)
       {
         msg.Attachments.Add(msgAtt);
       }
@@ -238,7 +233,7 @@ namespace BRIDETOR.InetLib.Protocols.Smtp
         foreach (LinkedResource linkedResource in altView.LinkedResources)
           linkedResource.ContentStream.Position = 0;
       }
-      foreach (System.Net.Mail.Attachment msgAtt in msg.Attachments)
+      foreach (Attachment msgAtt in msg.Attachments)
         msgAtt.ContentStream.Position = 0;
 
       return msg;

@@ -19,7 +19,7 @@ namespace BRIDETOR.InetLib.Protocols.Smtp
 			[MarshalAs(UnmanagedType.LPWStr)] string pwzMimeProposed,
 			int dwMimeFlags,
 			out IntPtr ppwzMimeOut,
-			int dwReserverd);
+			int dwReserved);
 		
 		public static string FindFileContentType(string filePath) {
 			string fileName = Path.GetFileName(filePath);
@@ -37,7 +37,7 @@ namespace BRIDETOR.InetLib.Protocols.Smtp
 			string extMimeType = ContentTypeByExtension(fileName);
 			try {
 				IntPtr mime;
-				int r = FindMimeFromData(System.IntPtr.Zero, fileName, data, Math.Min(data.Length, buffLen), extMimeType, FMFD_URLASFILENAME, out mime, 0);
+				int r = FindMimeFromData(IntPtr.Zero, fileName, data, Math.Min(data.Length, buffLen), extMimeType, FMFD_URLASFILENAME, out mime, 0);
 				if (r != 0) {
 					throw Marshal.GetExceptionForHR(r);
 				}
